@@ -1,0 +1,17 @@
+using UnityEngine;
+using ZennoVia;
+
+public class M_EventManager : EventManager {
+    private static M_EventManager instance = null;
+    public static M_EventManager Instance {
+        get { return instance; }
+        set { }
+    }
+
+    void Awake() {
+        if (instance == null)
+            instance = this;
+        else
+            DestroyImmediate(this);
+    }
+}

@@ -1,0 +1,36 @@
+using UnityEngine;
+using ZennoVia;
+using ZennoVia.GameManager;
+using GALRERIO;
+using static ZennoVia.EnumList;
+using static GALRERIO.ENUM_DATA;
+
+namespace S.GameManager
+{
+    public class S_GameManager_Stage : State
+    {
+        private void Start()
+        {
+            this.stateType = STATE_TYPE.GAMEMANAGER_STAGE;
+        }
+
+        /// <summary>
+        /// Enter, Execute and Exit do nothing here; this state differs from others only by its
+        /// stateType.
+        /// </summary>
+        public override void Enter()
+        {
+            
+        }
+
+        public override void Execute()
+        {
+
+        }
+
+        public override void Exit()
+        {
+           
+        }
+    }
+}

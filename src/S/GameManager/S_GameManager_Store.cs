@@ -1,0 +1,36 @@
+using UnityEngine;
+using ZennoVia;
+using ZennoVia.GameManager;
+using GALRERIO;
+using static ZennoVia.EnumList;
+using static GALRERIO.ENUM_DATA;
+
+namespace S.GameManager
+{
+    public class S_GameManager_Store : State
+    {
+        private void Start()
+        {
+            this.stateType = STATE_TYPE.GAMEMANAGER_STORE;
+        }
+
+        /// <summary>
+        /// Switching into, running or leaving the store state performs no work; only its stateType
+        /// is set.
+        /// </summary>
+        public override void Enter()
+        {
+            
+        }
+
+        public override void Execute()
+        {
+            
+        }
+
+        public override void Exit()
+     {
+           
+        }
+    }
+}
