@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using ZennoVia.EnumList;
+using static ZennoVia.EnumList;
 using ZennoVia;
 using DG.Tweening;
 

@@ -3,7 +3,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using ZennoVia;
-using ZennoVia.EnumList;
+using static ZennoVia.EnumList;
 using DG.Tweening;
 using Gamelogic.Grids2;
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using ZennoVia.EnumList;
+using static ZennoVia.EnumList;
 using ZennoVia;
 using System;
 

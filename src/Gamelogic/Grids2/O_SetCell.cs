@@ -1,6 +1,6 @@
 using UnityEngine;
 using ZennoVia;
-using ZennoVia.EnumList;
+using static ZennoVia.EnumList;
 
 namespace Gamelogic.Grids2
 {

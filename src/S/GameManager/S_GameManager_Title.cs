@@ -1,9 +1,6 @@
 using UnityEngine;
 using ZennoVia;
-using ZennoVia.GameManager;
-using GALRERIO;
 using static ZennoVia.EnumList;
-using static GALRERIO.ENUM_DATA;
 
 namespace S.GameManager
 {
