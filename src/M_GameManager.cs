@@ -182,6 +182,7 @@ public class M_GameManager : MonoBehaviour, IEventListener, IStateObject {
     }
 
     public void OnChangeState(State state) {
+        M_gameManager.ChangeState(state);
     }
 
     // 씬이동
@@ -194,6 +195,7 @@ public class M_GameManager : MonoBehaviour, IEventListener, IStateObject {
 
         if (sceneNum == 1) {
             M_EventManager.Instance.PostNotification(EnumList.EVENT_TYPE.INIT_GAME, this, null);
+            M_EventManager.Instance.PostNotification(EnumList.EVENT_TYPE.INIT_CANNON, this, null);
         } else if (sceneNum == 0) {
             M_EventManager.Instance.PostNotification(EnumList.EVENT_TYPE.INIT_GAME_TITLE, this, null);
         }

@@ -1373,7 +1373,7 @@ public class M_UIManager : MonoBehaviour, IEventListener
     private void OnCreateGauge(FlowerObjectAndGrid param)
     {
         flower_ObjectGrid.Add(param.flowerObject, param.grid);
-        GameObject tmpGauge = Instantiate(gaugePref, Camera.main.WorldToScreenPoint(setsObject.GetComponent<O_Sets>().grid[param.grid].gameObject.transform.position), Quaternion.identity, gaugeParentPanel.transform);
+        GameObject tmpGauge = Instantiate(gaugePref, Camera.main.WorldToScreenPoint(setsObject.GetComponent<O_Sets>().Grid[param.grid].gameObject.transform.position), Quaternion.identity, gaugeParentPanel.transform);
 
         flower_ObjectGauge.Add(param.flowerObject, tmpGauge);
         tmpGauge.transform.GetChild(1).GetComponent<Image>().sprite = flowerGaugeColor[(int)param.flowerObject.GetComponent<O_Flower>().kind];
@@ -1888,7 +1888,7 @@ public class M_UIManager : MonoBehaviour, IEventListener
 
     void CreateMotherGauge()
     {
-        motherGauge = Instantiate(gaugePref, Camera.main.WorldToScreenPoint(setsObject.GetComponent<O_Sets>().grid[new GridPoint2(3, 4)].gameObject.transform.position), Quaternion.identity, gaugeParentPanel.transform);
+        motherGauge = Instantiate(gaugePref, Camera.main.WorldToScreenPoint(setsObject.GetComponent<O_Sets>().Grid[new GridPoint2(3, 4)].gameObject.transform.position), Quaternion.identity, gaugeParentPanel.transform);
 
         motherGauge.transform.GetChild(1).GetComponent<Image>().sprite = motherHpSprite;
         motherGauge.transform.GetChild(0).GetComponent<Image>().raycastTarget = false;
