@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 using Gamelogic.Grids2;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -54,6 +55,9 @@ public static class Game
             server = new CrossMarketingServer();
             server.Start();
             Scene0.CrossMarketingUrl = server.Url;
+            // One fetch ahead warms the HTTP client, so the game's fetches answer within a few frames.
+            var warm = new WWW(server.ImageUrl);
+            SpinWait.SpinUntil(() => warm.isDone, 5000);
         }
         SceneManager.Register(0, Scene0.Build);
         SceneManager.Register(1, Scene1.Build);
@@ -94,7 +98,7 @@ public static class Game
         switch (a[0])
         {
             case "wait":
-                Engine.RunSeconds(F(a[1]));
+                Wait(F(a[1]));
                 break;
             case "press":
                 Press(a[1]);
@@ -132,6 +136,16 @@ public static class Game
             default:
                 Console.WriteLine("unknown command: " + a[0]);
                 break;
+        }
+    }
+
+    // Frames for that long; every 0.25 s the thread pool gets a millisecond, so replies over HTTP (WWW) can land.
+    public static void Wait(float seconds)
+    {
+        for (float left = seconds; left > 0.001f; left -= 0.25f)
+        {
+            Engine.RunSeconds(Math.Min(left, 0.25f));
+            Thread.Sleep(1);
         }
     }
 

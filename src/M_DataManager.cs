@@ -122,7 +122,6 @@ public class M_DataManager : MonoBehaviour, IEventListener {
             FileStream file = File.Open(Application.persistentDataPath + "/playerData.dat", FileMode.Open);
             if (file != null && file.Length > 0) {
                 DBData tmp = (DBData)bf.Deserialize(file);
-                dbUser.isHaveData = true;
                 dbData = tmp;
             } else {
                 dbData.water = SettingVar.FIRST_WATER;

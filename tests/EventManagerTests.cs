@@ -13,6 +13,7 @@ public class EventManagerTests {
             heard.Add(eventType + ":" + param);
         }
         public void ClearAll(EnumList.EVENT_TYPE eventType, Component sender, object param = null) {
+            manager.RemoveListener(eventType, ClearAll);
             manager.RemoveAllExceptEvent(EnumList.EVENT_TYPE.INIT_EVENT_LISTENER_IN_MANAGER);
             heard.Add("cleared");
         }

@@ -56,7 +56,7 @@ namespace Gamelogic.Grids2
             {
                 for (int y = 0; y < SettingVar.GRID_HEIGHT; y++)
                 {
-                    GameObject cellObject = new GameObject("Cell " + x + " " + y, typeof(SpriteRenderer));
+                    GameObject cellObject = new GameObject("Cell_" + x + "_" + y, typeof(SpriteRenderer));
                     cellObject.transform.SetParent(transform);
                     cellObject.transform.position = transform.position + new Vector3((x - motherGrid.X) * cellSize, (y - motherGrid.Y) * cellSize, 0);
                     O_SetCell cell = cellObject.AddComponent<O_SetCell>();
