@@ -31,6 +31,7 @@ public class O_DragObject : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
         // screen height cached at Start.
         if (eventData.position.y >= screenHeight * SettingVar.BOTTOM_UI_PANEL)
         {
+            M_EventManager.Instance.PostNotification(EnumList.EVENT_TYPE.PICK_FLOWER, this, (EnumList.CANNON_KIND)flowerKind);
             M_EventManager.Instance.PostNotification(EnumList.EVENT_TYPE.CREATE_FLOWER, this, Camera.main.ScreenToWorldPoint(transform.position));
         }
 
