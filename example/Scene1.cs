@@ -3,7 +3,6 @@
 using UnityEngine;
 using EZObjectPools;
 using Gamelogic.Grids2;
-using UnityEngine.UI;
 using static Host;
 
 public static class Scene1

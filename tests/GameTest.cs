@@ -1,0 +1,33 @@
+using System;
+using System.IO;
+
+// Base of the job tests: a fresh save folder, the game booted in-process as the example boots it,
+// and what the game logs captured.
+public abstract class GameTest : IDisposable {
+    readonly TextWriter console = Console.Out;
+    protected readonly StringWriter log = new StringWriter();
+    protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "flower-test-" + Guid.NewGuid().ToString("N"));
+
+    protected GameTest() {
+        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", dataPath);
+        Console.SetOut(log);
+    }
+
+    // Runs example commands (wait, press, tap, cell, drag, click, key) one after another.
+    protected void Run(params string[] lines) {
+        foreach (string line in lines) {
+            Game.Run(line);
+        }
+    }
+
+    // A first run taken past its tutorial (Skip): the stage of a normal run at wave 1, 150 water.
+    protected void StartRun() {
+        Game.Boot();
+        Run("wait 1", "press TitleStartButton", "wait 2", "press SkipButton", "wait 3");
+    }
+
+    public void Dispose() {
+        Console.SetOut(console);
+        try { Directory.Delete(dataPath, true); } catch (IOException) { }
+    }
+}
