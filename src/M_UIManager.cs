@@ -784,6 +784,7 @@ public class M_UIManager : MonoBehaviour, IEventListener
 
         isInApp = false;
         isExit = false;
+        isPause = false;
     }
 
     private void OnGameOver()
@@ -840,6 +841,7 @@ public class M_UIManager : MonoBehaviour, IEventListener
             M_SoundManager.Instance.gameOver.Play();
             M_SoundManager.Instance.breakSound.Play();
             waveResultScore.text = wave.ToString();
+            bestResultScore.text = "Best " + M_DataManager.Instance.dbUser.bestScore;
             for (int i = 0; i < gameOverImage.Length; i++)
             {
                 // The result images slide to local origin, from the off-screen start positions
@@ -1703,6 +1705,12 @@ public class M_UIManager : MonoBehaviour, IEventListener
     {
         // The ad flag is cleared so the one-more button is offered again in the new run.
         M_EventManager.Instance.PostNotification(EVENT_TYPE.UPDATE_SEEN_ADS, this, false);
+        flower_ObjectGauge.Clear();
+        flower_ObjectGrid.Clear();
+        for (int i = 0; i < gaugeParentPanel.transform.childCount; i++)
+        {
+            Destroy(gaugeParentPanel.transform.GetChild(i).gameObject);
+        }
         M_EventManager.Instance.PostNotification(EVENT_TYPE.USER_ROAD, this, null);
         M_EventManager.Instance.PostNotification(EVENT_TYPE.DATA_ROAD, this, null);
         oneMoreButton.image.DOColor(Color.white,0);
@@ -2041,7 +2049,7 @@ public class M_UIManager : MonoBehaviour, IEventListener
         M_GameManager.Instance.isTutorial = false;
         setsObject.GetComponent<O_Sets>().isTutorial = false;
         logoPanel.SetActive(true);
-        logoPanelImage.DOFade(1, 0.5f).OnComplete(() => { M_EventManager.Instance.PostNotification(EVENT_TYPE.CHANGE_SCENE, this, 1); });
+        logoPanelImage.DOFade(1, 0.5f).SetUpdate(true).OnComplete(() => { Time.timeScale = 1; M_EventManager.Instance.PostNotification(EVENT_TYPE.CHANGE_SCENE, this, 1); });
     }
 
     public void ClickHowTo()
@@ -2068,7 +2076,7 @@ public class M_UIManager : MonoBehaviour, IEventListener
         M_SoundManager.Instance.click.Play();
         M_EventManager.Instance.PostNotification(EVENT_TYPE.UPDATE_IS_FIRST, this, true);
         logoPanel.SetActive(true);
-        logoPanelImage.DOFade(1, 0.5f).OnComplete(() => { M_EventManager.Instance.PostNotification(EVENT_TYPE.CHANGE_SCENE, this, 1); });
+        logoPanelImage.DOFade(1, 0.5f).SetUpdate(true).OnComplete(() => { M_EventManager.Instance.PostNotification(EVENT_TYPE.CHANGE_SCENE, this, 1); });
     }
 
     public void ClickInApp(bool tmp)

@@ -738,6 +738,7 @@ public class O_Creator : MonoBehaviour, IEventListener
     {
         GameObject prefab = Instantiate(bugPrefab[DecideBug()], createPos, Quaternion.identity, bugParnet.transform);
         O_Enemy control = prefab.GetComponentInChildren<O_Enemy>();
+        control.Init();
         control.SetDestination(characterPos.transform.position);
         
         control.SetCount(tmpHp);
