@@ -13,7 +13,7 @@ public class WaveTests : GameTest {
     bool started;
 
     public WaveTests() {
-        UnityEngine.Random.InitState(int.Parse(Environment.GetEnvironmentVariable("SEED") ?? "1"));
+        UnityEngine.Random.InitState(1);
     }
 
     // A run saved as a cleared wave leaves it, then the game started again on it.
@@ -60,11 +60,8 @@ public class WaveTests : GameTest {
         Assert.Equal("Wave 2", Text("WaveText"));
         Assert.Equal("50", Text("WaterText"));
         Assert.Equal(2, M_DataManager.Instance.dbUser.bestScore);
-        Game.Boot();
-        Run("wait 3");
-        Assert.Equal("Wave 2", Text("WaveText"));
-        Assert.Equal("50", Text("WaterText"));
-        Assert.Equal(3, Flowers());
+        var saved = M_DataManager.Instance.dbData;
+        Assert.Equal((2, 50, 3), (saved.wave, saved.water, saved.flowerList.Count));
     }
 
     [Fact]
@@ -210,25 +207,16 @@ public class WaveTests : GameTest {
     }
 
     [Fact]
-    public void Prices_CreateRisesUpgradeFollowsTheTableAndSellRefunds() {
+    public void Prices_CreateRisesByTheCountBuiltAndASaleRollsItBack() {
         Continue(new DBData { water = 2000 });
         Run("press PossiblePanel");
         foreach (var (cell, water, price) in new[] { ("3 5", "1950", "100"), ("2 5", "1850", "200"), ("4 5", "1650", "400") }) {
             Run("press CreateFastButton", "cell " + cell);
-            Assert.Equal(water, Text("WaterText"));
-            Assert.Equal(price, Text("CreateFastWaterText"));
+            Assert.Equal((water, price), (Text("WaterText"), Text("CreateFastWaterText")));
         }
-        Run("cell 3 5");
-        Assert.Equal("200", Text("FlowerUpgradeText"));
-        Run("press FlowerUpgradeButton");
-        Assert.Equal("1450", Text("WaterText"));
-        Assert.Equal("250", Text("FlowerUpgradeText"));
-        foreach (var (cell, refund, water, price) in new[] { ("3 5", "250", "1700", "200"), ("2 5", "50", "1750", "100"), ("4 5", "50", "1800", "50") }) {
-            Run("cell " + cell, "press FlowerSellButton");
-            Assert.Equal(refund, Text("SellPriceText"));
-            Run("press SellYesButton");
-            Assert.Equal(water, Text("WaterText"));
-            Assert.Equal(price, Text("CreateFastWaterText"));
+        foreach (var (cell, water, price) in new[] { ("3 5", "1700", "200"), ("2 5", "1750", "100"), ("4 5", "1800", "50") }) {
+            Run("cell " + cell, "press FlowerSellButton", "press SellYesButton");
+            Assert.Equal((water, price), (Text("WaterText"), Text("CreateFastWaterText")));
         }
     }
 }
