@@ -85,8 +85,6 @@ namespace UnityEngine
 
         public static bool GetMouseButtonDown(int button) => button == 0 && touching;
 
-        public static bool GetMouseButton(int button) => button == 0 && touching;
-
         internal static void BeginFrame()
         {
             keys.UnionWith(nextKeys);

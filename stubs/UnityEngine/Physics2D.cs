@@ -7,7 +7,6 @@ namespace UnityEngine
     public class Collider2D : Behaviour
     {
         public Vector2 offset;
-        public bool isTrigger;
 
         public Bounds bounds
         {

@@ -21,11 +21,5 @@ namespace UnityEngine
                 boolValues[i] = value;
             }
         }
-
-        public bool GetBool(string name)
-        {
-            int i = boolNames.IndexOf(name);
-            return i >= 0 && boolValues[i];
-        }
     }
 }

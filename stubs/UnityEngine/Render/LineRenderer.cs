@@ -10,12 +10,6 @@ namespace UnityEngine
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
 
-        public int positionCount
-        {
-            get { return positions.Length; }
-            set { Array.Resize(ref positions, Math.Max(0, value)); }
-        }
-
         public void SetPosition(int index, Vector3 position)
         {
             if (index >= 0 && index < positions.Length)

@@ -21,11 +21,6 @@ namespace UnityEngine.Events
             listeners.Remove(call);
         }
 
-        public void RemoveAllListeners()
-        {
-            listeners.Clear();
-        }
-
         // Calls over a snapshot, so listeners may change the list while it is being invoked.
         public void Invoke()
         {
