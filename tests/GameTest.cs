@@ -2,7 +2,7 @@ using System;
 using System.IO;
 
 // Base of the job tests: a fresh save folder, the game booted in-process as the example boots it,
-// and what the game logs captured.
+// what the game logs captured, and the same random numbers every run.
 public abstract class GameTest : IDisposable {
     readonly TextWriter console = Console.Out;
     protected readonly StringWriter log = new StringWriter();
@@ -11,6 +11,8 @@ public abstract class GameTest : IDisposable {
     protected GameTest() {
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", dataPath);
         Console.SetOut(log);
+        // Bugs spawn and flowers are placed at random: every test plays the same game each run.
+        UnityEngine.Random.InitState(1);
     }
 
     // Runs example commands (wait, press, tap, cell, drag, click, key) one after another.

@@ -12,10 +12,6 @@ using KIND = ZennoVia.EnumList.CANNON_KIND;
 public class WaveTests : GameTest {
     bool started;
 
-    public WaveTests() {
-        UnityEngine.Random.InitState(1);
-    }
-
     // A run saved as a cleared wave leaves it, then the game started again on it.
     void Continue(DBData run) {
         if (!started) {
