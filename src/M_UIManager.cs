@@ -683,9 +683,8 @@ public class M_UIManager : MonoBehaviour, IEventListener
             SocialPlatformManager.Instance.CheckWaveAchivement();
         }
 
-        // Time and tween speed are reset so fast mode does not carry into the next wave.
-        Time.timeScale = 1;
-        DOTween.timeScale = 1;
+        // Fast mode is ended (time, tween speed and every listener) so it does not carry into the next wave.
+        ClickFastCancel();
         possiblePanel.SetActive(false);
         StartCoroutine(WavePanelActive());
     }

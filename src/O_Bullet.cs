@@ -8,12 +8,17 @@ public class O_Bullet : MonoBehaviour, IEventListener
 	public int lv;
 
 	// Use this for initialization
-	void Start()
+	void OnEnable()
 	{
-		// The listeners are only removed when the bullet leaves the screen. A bullet disabled in
-		// any other way stays subscribed.
+		// The listeners are added each time the pool hands the bullet out and removed whenever it
+		// is deactivated.
 		InitEventListener();
 		ballRigidbody = GetComponent<Rigidbody2D>();
+	}
+
+	void OnDisable()
+	{
+		RemoneEventListener();
 	}
 
 	void InitEventListener()

@@ -107,6 +107,45 @@ public class WaveTests : GameTest {
     }
 
     [Fact]
+    public void AWaveClearedOnFast_IsFollowedByAWaveAtNormalSpeed() {
+        Continue(new DBData { flowerList = { Flower(KIND.FAST, 3, 5), Flower(KIND.FAST, 3, 3), Flower(KIND.FAST, 2, 4) } });
+        Run("press PlayButton", "press FastButton");
+        PlayWave();
+        Assert.Equal("Wave 2", Text("WaveText"));
+        Run("press PlayButton", "wait 0.5");
+        Transform bug = Game.Find("Enemy").transform;
+        Vector3 from = bug.position;
+        Run("wait 0.25");
+        float normal = Vector3.Distance(from, bug.position);
+        from = bug.position;
+        Run("press FastButton", "wait 0.25");
+        Assert.Equal(SettingVar.FAST_SPEED, Time.timeScale);
+        Assert.True(Vector3.Distance(from, bug.position) > 2 * normal);
+    }
+
+    [Fact]
+    public void AReusedBullet_HoldsStillDuringAPause() {
+        Continue(new DBData { wave = 3, flowerList = { Flower(KIND.FAST, 3, 5), Flower(KIND.BACK, 3, 3) } });
+        Run("press PlayButton");
+        var bullets = Engine.AllGameObjects().Where(g => g.GetComponent<O_Bullet>() != null).ToList();
+        var flying = new HashSet<GameObject>();
+        var used = new HashSet<GameObject>();
+        GameObject again = null;
+        for (int f = 0; f < 60 * 30 && again == null; f++) {
+            Engine.Frame();
+            foreach (var b in bullets) {
+                if (b.activeSelf && used.Contains(b) && b.GetComponent<Rigidbody2D>().velocity.magnitude > 0) again = b;   // launched
+                else if (b.activeSelf) flying.Add(b);
+                else if (flying.Remove(b)) used.Add(b);
+            }
+        }
+        Run("press Pause", "wait 0.1");
+        Vector3 held = again.transform.position;
+        Run("wait 0.5");
+        Assert.Equal(held, again.transform.position);
+    }
+
+    [Fact]
     public void Job12_AnUndefendedMotherEndsTheRun() {
         Continue(new DBData { wave = 12, motherHp = 1, flowerList = { Flower(KIND.FAST, 0, 8) } });
         Run("press PlayButton");

@@ -70,7 +70,7 @@ namespace UnityEngine
             }
             else if (!was && activeInHierarchy)
             {
-                Engine.AwakeTree(this);
+                Engine.AwakeTree(this, true);
             }
         }
 
