@@ -95,7 +95,7 @@ public static class Scene1
         panel.clickPositionBlue = Blank("ClickBlue");
         panel.clickPositionGreen = Blank("ClickGreen");
         panel.clickPositionPurple = Blank("ClickPurple");
-        for (int k = 0; k < 6; k++)
+        for (int k = 0; k < 5; k++)   // a drop plants one-cell flowers only: no LINE seed
         {
             Img("DragObject" + k, canvas, new Vector2(60 + 120 * k, 30), new Vector2(60, 60)).gameObject.AddComponent<O_DragObject>().flowerKind = k;
         }

@@ -80,21 +80,33 @@ public class GridTests : GameTest {
 
     [Fact]
     public void Job7_SeedDroppedAboveTheBottomPanelPlantsOneDroppedOnItDoesNot() {
-        StartRun();
+        StartRunWith(2000);
         Run("drag DragObject3 180 820");
         var flower = Flowers().Single();
         Assert.Equal(CANNON_KIND.SPLASH, flower.kind);
         Assert.Equal(new GridPoint2(1, 6), flower.grid);
         Assert.True(Near(flower, 1, 6) < 0.5f);
-        Assert.Equal("100", Text("WaterText"));
+        Assert.Equal("1950", Text("WaterText"));
 
         Run("drag DragObject0 360 100");
         Assert.Single(Flowers());
-        Assert.Equal("100", Text("WaterText"));
+        Assert.Equal("1950", Text("WaterText"));
 
         // A seed dropped on a taken cell takes the nearest free one.
         Run("drag DragObject1 180 820");
         Assert.Equal(2, Flowers().Select(f => f.grid).Distinct().Count());
+
+        // Drops just inside a cell's edge (columns 4 and 1 start at x 405 and 135) land on that cell.
+        foreach (var (x, y, cell) in new[] { (410, 910, new GridPoint2(4, 7)), (410, 460, new GridPoint2(4, 2)), (215, 460, new GridPoint2(1, 2)), (138, 280, new GridPoint2(1, 0)) }) {
+            Run("drag DragObject2 " + x + " " + y);
+            Assert.Contains(Flowers(), f => f.grid == cell);
+        }
+
+        // A drop while FAST is picked ends the pick: a tap on the dropped cell selects the flower there.
+        Run("press PossiblePanel", "press CreateFastButton", "drag DragObject1 180 370", "cell 1 1");
+        Assert.Single(Flowers(), f => f.grid == new GridPoint2(1, 1));
+        Assert.NotNull(Game.Find("FlowerSelectPanel"));
+        Assert.Equal("50", Text("CreateFastWaterText"));
     }
 
     [Fact]

@@ -41,6 +41,7 @@ namespace Gamelogic.Grids2
         private bool hasPendingGrid;
         private GridPoint2 pendingGrid;     // 심는 중인 칸
         private flowerInfo loadInfo;        // 불러오는 중인 꽃 정보
+        private Vector3 dropPosition;       // 씨앗을 떨어뜨린 곳
         private bool isGridShow;
 
         public Dictionary<GridPoint2, O_SetCell> Grid
@@ -77,6 +78,7 @@ namespace Gamelogic.Grids2
             M_EventManager.Instance.AddListener(EVENT_TYPE.SELL_FLOWER, OnEvent);
             M_EventManager.Instance.AddListener(EVENT_TYPE.DESTROY_FLOWER_IN_SETS, OnEvent);
             M_EventManager.Instance.AddListener(EVENT_TYPE.INIT_WAVE, OnEvent);
+            M_EventManager.Instance.AddListener(EVENT_TYPE.PICK_FLOWER, OnEvent);
         }
 
         public void OnEvent(EVENT_TYPE eventType, Component sender, object param = null)
@@ -107,6 +109,11 @@ namespace Gamelogic.Grids2
                     break;
                 case EVENT_TYPE.INIT_WAVE:
                     OnInitWave();
+                    break;
+                case EVENT_TYPE.PICK_FLOWER:
+                    // 씨앗은 놓을 때 CREATE_FLOWER 바로 앞에 PICK_FLOWER 를 보낸다. 그때 씨앗은 놓인 화면 위치에 있다
+                    if (sender is O_DragObject)
+                        dropPosition = Camera.main.ScreenToWorldPoint(sender.transform.position);
                     break;
             }
         }
@@ -303,10 +310,10 @@ namespace Gamelogic.Grids2
             M_EventManager.Instance.PostNotification(EVENT_TYPE.CREATE_GAUGE, this, new FlowerObjectAndGrid(flowerObject, point, flower.hp));
         }
 
-        // 씨앗을 끌어 심은 꽃: 떨어뜨린 곳(꽃은 그보다 조금 아래에 생긴다)에서 가장 가까운 빈 칸으로 옮긴다
+        // 씨앗을 끌어 심은 꽃: 떨어뜨린 곳에서 가장 가까운 빈 칸으로 옮긴다
         GridPoint2 DropGrid(GameObject flowerObject)
         {
-            Vector3 drop = flowerObject.transform.position + new Vector3(0, SettingVar.FLOWER_RANDOM_MOVE_RANGE * 1.5f, 0);
+            Vector3 drop = dropPosition;
             GridPoint2 best = motherGrid;
             float bestDistance = float.MaxValue;
 
@@ -323,6 +330,15 @@ namespace Gamelogic.Grids2
 
             Vector3 bestPosition = CellPosition(best);
             flowerObject.transform.position = new Vector3(flowerObject.transform.position.x - drop.x + bestPosition.x, flowerObject.transform.position.y - drop.y + bestPosition.y, bestPosition.z);
+
+            // 심은 칸은 더 고를 수 없고, 고르던 꽃은 손가락으로 심을 때처럼 끝낸다
+            grid[best].SetState(false);
+            RefreshCells();
+            if (clickMode == CLICK_MODE.PICK)
+            {
+                ResetCells(false);
+                M_EventManager.Instance.PostNotification(EVENT_TYPE.CREATE_FLOWER_SEND_UI, this, null);
+            }
             return best;
         }
 
