@@ -44,7 +44,6 @@ public static class Scene0
 
         var cam = Make("Main Camera", null, new Vector3(0, 0, -10), typeof(Camera));
         cam.tag = "MainCamera";
-        cam.GetComponent<Camera>().orthographic = true;
         cam.GetComponent<Camera>().orthographicSize = 6.4f;
 
         Make("O_TitleBack", null, Vector3.zero, typeof(SpriteRenderer), typeof(O_TitleBack)).GetComponent<SpriteRenderer>().sprite = Blank("TitleBack");

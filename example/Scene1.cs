@@ -13,7 +13,6 @@ public static class Scene1
     {
         var cam = Make("Main Camera", null, new Vector3(0, 0, -10), typeof(Camera), typeof(O_MainCamera));
         cam.tag = "MainCamera";
-        cam.GetComponent<Camera>().orthographic = true;
         cam.GetComponent<Camera>().orthographicSize = 6.4f;
         Sprite("BackgroundSprite", null, Vector3.zero);
 

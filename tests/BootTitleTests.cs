@@ -11,9 +11,8 @@ public class BootTitleTests : GameTest {
         M_EventManager.Instance.PostNotification(type, null, param);
     }
 
-    // What the game logged since the mark, and the text of an active UI Text (null when inactive).
+    // What the game logged since the mark.
     string LogSince(int mark) => log.ToString().Substring(mark);
-    static string Text(string name) => Game.Find(name)?.GetComponent<Text>().text;
     static string LastBanner(string logged) => logged.Split('\n').Last(l => l.StartsWith("[Ads] Banner ")).Trim();
 
     [Fact]
@@ -24,10 +23,8 @@ public class BootTitleTests : GameTest {
         Assert.Null(GameObject.Find("O_SetGrid"));
         Assert.Equal("[Ads] Banner shown", LastBanner(log.ToString()));
 
-        // A saved run and a no-ads purchase, written through the data manager's own events.
-        Post(EnumList.EVENT_TYPE.DATA_SAVE, new DBData { wave = 4, water = 321 });
-        Post(EnumList.EVENT_TYPE.UPDATE_IS_HAVE_DATA, true);
-        Post(EnumList.EVENT_TYPE.UPDATE_IS_FIRST, false);
+        // A no-ads purchase, written through the data manager's own events (a boot into a saved run's
+        // stage: GridTests.Job15).
         Post(EnumList.EVENT_TYPE.UPDATE_IS_BUY_NO_ADS, true);
         int mark = log.ToString().Length;
         Game.Boot();
@@ -35,10 +32,6 @@ public class BootTitleTests : GameTest {
         Assert.True(M_DataManager.Instance.dbUser.isBuyNoAds);
         Assert.Contains("hide banner", LogSince(mark));
         Assert.Equal("[Ads] Banner hidden", LastBanner(LogSince(mark)));
-        Assert.Null(Game.Find("TitlePanel"));
-        Assert.NotNull(GameObject.Find("O_SetGrid"));
-        Assert.Equal("Wave 4", Text("WaveText"));
-        Assert.Equal("321", Text("WaterText"));
     }
 
     [Fact]

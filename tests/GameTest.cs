@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using UnityEngine;
 
 // Base of the job tests: a fresh save folder, the game booted in-process as the example boots it,
 // what the game logs captured, and the same random numbers every run.
@@ -21,6 +23,11 @@ public abstract class GameTest : IDisposable {
             Game.Run(line);
         }
     }
+
+    // The text of an active UI Text (null when inactive), and the flowers on the field.
+    protected static string Text(string name) => Game.Find(name)?.GetComponent<UnityEngine.UI.Text>().text;
+    protected static O_Flower[] Flowers() => Engine.AllGameObjects().Where(g => g != null && g.activeInHierarchy)
+        .Select(g => g.GetComponent<O_Flower>()).Where(f => f != null).ToArray();
 
     // A first run taken past its tutorial (Skip): the stage of a normal run at wave 1, 150 water.
     protected void StartRun() {

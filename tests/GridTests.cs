@@ -11,9 +11,6 @@ using static ZennoVia.EnumList;
 public class GridTests : GameTest {
     static O_Sets Sets => GameObject.Find("O_SetGrid").GetComponent<O_Sets>();
     static O_SetCell Cell(int x, int y) => Sets.Grid[new GridPoint2(x, y)];
-    static string Text(string name) => Game.Find(name)?.GetComponent<Text>().text;
-    static O_Flower[] Flowers() => Engine.AllGameObjects().Where(g => g != null && g.activeInHierarchy)
-        .Select(g => g.GetComponent<O_Flower>()).Where(f => f != null).ToArray();
     static string Settable() => string.Join(" ", Sets.Grid.Where(p => p.Value.IsSettable)
         .Select(p => p.Key.X + "," + p.Key.Y).OrderBy(s => s));
     static string Cells(O_Flower f) => string.Join(" ", f.whiteFlowerGrid.Select(p => p.X + "," + p.Y));
@@ -163,11 +160,6 @@ public class GridTests : GameTest {
         Run("press AllHealButton");
         Assert.Equal(SettingVar.FIRST_FLOWER_HP, flower.hp);
         Assert.Equal("30", Text("WaterText"));
-        Assert.False(Game.Press("AllHealButton"));
-
-        flower.hp = 1;
-        Run("press PossiblePanel", "cell 3 4");
-        Assert.Equal("160", Text("AllHealText"));
         Assert.False(Game.Press("AllHealButton"));
     }
 

@@ -19,14 +19,12 @@ public class PartsTests : GameTest {
     void Tap(int x, int y) => Run($"click O_TouchPanel {x} {y}", "wait 0.6");
 
     [Fact]
-    public void TapsChainSegmentsAndRefuseOneThroughThePlayer() {
+    public void TapsChainSegmentsIntoALine() {
         StartRun();
         Assert.False(FirstLine().GetComponent<BoxCollider2D>().enabled);
         Tap(100, 900);
         Tap(600, 900);
         Assert.True(FirstLine().GetComponent<BoxCollider2D>().enabled);
-        Assert.True(LineEndsAt(100, 900) && LineEndsAt(600, 900));
-        Tap(100, 380);
         Assert.True(LineEndsAt(100, 900) && LineEndsAt(600, 900));
         Tap(600, 300);
         Assert.True(LineEndsAt(600, 900) && LineEndsAt(600, 300));

@@ -8,8 +8,6 @@ using ZennoVia;
 
 // Jobs 13 (one more), 17 (no-ads purchase, restore), 18 (achievements, leaderboard), 19 (interstitial).
 public class StoreAdsTests : GameTest {
-    static O_Flower Flower() => Engine.AllGameObjects().Select(g => g == null ? null : g.GetComponent<O_Flower>()).First(f => f != null && f.gameObject.activeInHierarchy);
-
     void GiveUp() => Run("press Pause", "wait 0.5", "press GiveUpButton", "wait 2");
 
     [Fact]
@@ -23,7 +21,7 @@ public class StoreAdsTests : GameTest {
         Assert.Contains("[Supersonic] rewarded video shown", log.ToString());
         Assert.Null(Game.Find("GameOverPanel"));
         Assert.Contains("text WaveText: Wave 2", Game.Screen());
-        Assert.Equal(SettingVar.FIRST_FLOWER_HP, Flower().hp);
+        Assert.Equal(SettingVar.FIRST_FLOWER_HP, Flowers()[0].hp);
         GiveUp();
         var oneMore = Game.Find("OneMoreButton").GetComponent<Button>();
         Assert.False(Game.Pressable(oneMore));

@@ -8,8 +8,7 @@ using ZennoVia;
 // Job 3: the first-run tutorial, its Skip and How-to.
 public class TutorialTests : GameTest {
     // The flowers on the field: kind, level and the cells each holds.
-    static string Flowers() => string.Join("; ", Engine.AllGameObjects()
-        .Select(g => g == null || !g.activeInHierarchy ? null : g.GetComponent<O_Flower>()).Where(f => f != null)
+    static string Field() => string.Join("; ", Flowers()
         .Select(f => f.kind + " lv" + f.lv + " " + string.Join(" ", (f.kind == EnumList.CANNON_KIND.LINE ? f.whiteFlowerGrid : new List<Gamelogic.Grids2.GridPoint2> { f.grid })
             .OrderBy(p => p.X).ThenBy(p => p.Y).Select(p => p.X + "," + p.Y)))
         .OrderBy(s => s));
@@ -45,7 +44,7 @@ public class TutorialTests : GameTest {
             string clear = Game.Find("WaveClearText")?.GetComponent<Text>().text;
             if (clear != null && clear != clears.LastOrDefault()) {
                 clears.Add(clear);
-                planted = Flowers();
+                planted = Field();
             }
         });
         Assert.Equal(21, taps);
@@ -53,7 +52,7 @@ public class TutorialTests : GameTest {
         Assert.Equal("FAST lv0 3,3; LINE lv1 2,1 3,1 4,1 5,1; SPLASH lv0 4,6", planted);
         AssertNormalRun("Wave 1");
         Assert.Contains("text WaterText: 150", Game.Screen());
-        Assert.Equal("", Flowers());
+        Assert.Equal("", Field());
         // The game started again: the saved flag sends Start to a normal run.
         Game.Boot();
         Run("wait 1", "press TitleStartButton", "wait 3");
@@ -80,9 +79,9 @@ public class TutorialTests : GameTest {
         Assert.Contains("text WaveText: Tutorial", screen);
         Assert.Contains("text WaterText: 400", screen);
         Assert.NotNull(Game.Find("FingureObject"));
-        Assert.Equal("", Flowers());
+        Assert.Equal("", Field());
         Run("press SkipButton", "wait 1.5");
         AssertNormalRun("Wave 2");
-        Assert.Equal("FAST lv0 3,3", Flowers());
+        Assert.Equal("FAST lv0 3,3", Field());
     }
 }

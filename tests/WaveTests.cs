@@ -26,11 +26,7 @@ public class WaveTests : GameTest {
 
     static flowerInfo Flower(KIND kind, int x, int y, int hp = 5) => new flowerInfo { kind = kind, grid = new GridPoint2(x, y), hp = hp };
 
-    static string Text(string name) => Game.Find(name).GetComponent<Text>().text;
-
     static List<O_Enemy> Bugs() => Engine.AllGameObjects().Where(g => g.CompareTag("Enemy") && g.activeInHierarchy).Select(g => g.GetComponent<O_Enemy>()).ToList();
-
-    static int Flowers() => Engine.AllGameObjects().Count(g => g.activeInHierarchy && g.GetComponent<O_Flower>() != null);
 
     // Frames until the wave is over (Play shown again) or the game is; onFrame runs after each frame.
     static void PlayWave(Action onFrame = null) {
@@ -78,7 +74,7 @@ public class WaveTests : GameTest {
         Assert.True(bombed, "SPLASH bomb");
         Assert.True(poisoned, "POISON");
         Assert.True(lured, "AGGRO lure and line");
-        Assert.Equal(4, Flowers());   // the lured bug broke the aggro flower it was drawn to
+        Assert.Equal(4, Flowers().Length);   // the lured bug broke the aggro flower it was drawn to
         Assert.Equal("Wave 7", Text("WaveText"));
         Assert.Equal("450", Text("WaterText"));   // six kills
         Assert.Equal(3, M_DataManager.Instance.dbData.motherHp);
@@ -172,7 +168,7 @@ public class WaveTests : GameTest {
         Run("press RestartButton", "wait 2");
         Assert.Equal("Wave 1", Text("WaveText"));
         Assert.Equal("150", Text("WaterText"));
-        Assert.Equal(0, Flowers());
+        Assert.Empty(Flowers());
         Assert.Empty(Bugs());
         Run("press Pause", "press GiveUpButton", "wait 1", "press HomeButton", "wait 2");
         Assert.NotNull(Game.Find("TitlePanel"));

@@ -7,7 +7,7 @@ namespace DG.Tweening
 {
     public static class ShortcutExtensions
     {
-        static float L(float a, float b, float p) { return a + (b - a) * p; }
+        static float L(float a, float b, float p) => Mathf.LerpUnclamped(a, b, p);
 
         static Vector3 L(Vector3 a, Vector3 b, float p) { return new Vector3(L(a.x, b.x, p), L(a.y, b.y, p), L(a.z, b.z, p)); }
 
@@ -29,6 +29,16 @@ namespace DG.Tweening
         {
             Color from = default;
             return new Tweener(target, duration, () => from = get(), p => set(L(from, end, p)));
+        }
+
+        // Tweens the x (or else the y) of a vector property; its other axes keep their current values.
+        static Tweener Axis(Transform target, Func<Vector3> get, Action<Vector3> set, bool x, float end, float duration)
+        {
+            return To(target, () => x ? get().x : get().y, a =>
+            {
+                Vector3 v = get();
+                set(x ? new Vector3(a, v.y, v.z) : new Vector3(v.x, a, v.z));
+            }, end, duration);
         }
 
         static Color Alpha(Color c, float a)
@@ -78,20 +88,12 @@ namespace DG.Tweening
 
         public static Tweener DOScaleX(this Transform target, float end, float duration)
         {
-            return To(target, () => target.localScale.x, x =>
-            {
-                Vector3 v = target.localScale;
-                target.localScale = new Vector3(x, v.y, v.z);
-            }, end, duration);
+            return Axis(target, () => target.localScale, v => target.localScale = v, true, end, duration);
         }
 
         public static Tweener DOScaleY(this Transform target, float end, float duration)
         {
-            return To(target, () => target.localScale.y, y =>
-            {
-                Vector3 v = target.localScale;
-                target.localScale = new Vector3(v.x, y, v.z);
-            }, end, duration);
+            return Axis(target, () => target.localScale, v => target.localScale = v, false, end, duration);
         }
 
         public static Tweener DOMove(this Transform target, Vector3 end, float duration)
@@ -101,11 +103,7 @@ namespace DG.Tweening
 
         public static Tweener DOMoveX(this Transform target, float end, float duration)
         {
-            return To(target, () => target.position.x, x =>
-            {
-                Vector3 v = target.position;
-                target.position = new Vector3(x, v.y, v.z);
-            }, end, duration);
+            return Axis(target, () => target.position, v => target.position = v, true, end, duration);
         }
 
         public static Tweener DOLocalMove(this Transform target, Vector3 end, float duration)
@@ -115,11 +113,7 @@ namespace DG.Tweening
 
         public static Tweener DOLocalMoveX(this Transform target, float end, float duration)
         {
-            return To(target, () => target.localPosition.x, x =>
-            {
-                Vector3 v = target.localPosition;
-                target.localPosition = new Vector3(x, v.y, v.z);
-            }, end, duration);
+            return Axis(target, () => target.localPosition, v => target.localPosition = v, true, end, duration);
         }
 
         // Fast turns each euler axis the short way; FastBeyond360 turns by the full difference (0 -> 360 is a turn).

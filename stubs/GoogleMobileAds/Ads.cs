@@ -17,22 +17,12 @@ namespace GoogleMobileAds.Api
 
     public class AdSize
     {
-        public static readonly AdSize Banner = new AdSize(320, 50);
-
-        public int Width { get; private set; }
-        public int Height { get; private set; }
-
-        public AdSize(int width, int height)
-        {
-            Width = width;
-            Height = height;
-        }
+        public static readonly AdSize Banner = new AdSize();
     }
 
     public enum AdPosition
     {
-        Top,
-        Bottom
+        Top
     }
 
     public class BannerView

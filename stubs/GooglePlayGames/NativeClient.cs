@@ -1,5 +1,5 @@
 // Stand-in for the Google Play Games plug-in's native client (GooglePlayGames.Native.NativeClient):
-// signs in at once, records reported scores and achievement progress, logs the UIs it is asked to show.
+// signs in at once, logs reported scores, records achievement progress and the UIs it is asked to show.
 using System;
 using System.Collections.Generic;
 using GooglePlayGames.Android;
@@ -11,7 +11,6 @@ namespace GooglePlayGames.Native
     public class NativeClient : IPlayGamesClient
     {
         // What the game reported or asked to show, for tests to read (and Clear).
-        public static readonly List<(string leaderboardId, long score)> ReportedScores = new List<(string, long)>();
         public static readonly List<(string achievementId, double progress)> ReportedProgress = new List<(string, double)>();
         public static readonly List<string> ShownUIs = new List<string>();
 
@@ -40,7 +39,6 @@ namespace GooglePlayGames.Native
                 callback?.Invoke(false);
                 return;
             }
-            ReportedScores.Add((leaderboardId, score));
             Debug.Log("[PlayGames] score " + score + " reported to " + leaderboardId);
             callback?.Invoke(true);
         }

@@ -34,7 +34,7 @@ namespace Supersonic
                 return;
             }
             Debug.Log("[Supersonic] rewarded video shown");
-            SupersonicEvents.RaiseVideoShown(new SupersonicPlacement("DefaultRewardedVideo", "Reward", 1));
+            SupersonicEvents.RaiseVideoShown(new SupersonicPlacement());
         }
 
         public static void onPause()
@@ -81,28 +81,12 @@ public static class SupersonicEvents
 
 public class SupersonicPlacement
 {
-    public readonly string placementName;
-    public readonly string rewardName;
-    public readonly int rewardAmount;
-
-    public SupersonicPlacement(string placementName, string rewardName, int rewardAmount)
-    {
-        this.placementName = placementName;
-        this.rewardName = rewardName;
-        this.rewardAmount = rewardAmount;
-    }
 }
 
 public class SupersonicError
 {
     int code;
     string description;
-
-    public SupersonicError(int code, string description)
-    {
-        this.code = code;
-        this.description = description;
-    }
 
     public int getCode()
     {

@@ -3,7 +3,6 @@ namespace UnityEngine
 {
     public sealed class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5;
 
         public static Camera main

@@ -24,15 +24,7 @@ namespace UnityEngine
             set { go.tag = value; }
         }
 
-        public bool CompareTag(string tag) => go.tag == tag;
-
         public T GetComponent<T>() => go.GetComponent<T>();
-
-        public Component GetComponent(Type type) => go.GetComponent(type);
-
-        public T[] GetComponents<T>() => go.GetComponents<T>();
-
-        public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
     }
 
     public class Behaviour : Component
@@ -53,8 +45,6 @@ namespace UnityEngine
                 routine.Stop();
             }
         }
-
-        public void StopCoroutine(IEnumerator routine) => Coroutine.StopAll(this, routine);
 
         public void StopAllCoroutines() => Coroutine.StopAll(this, null);
     }

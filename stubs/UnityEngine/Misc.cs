@@ -15,7 +15,6 @@ namespace UnityEngine
     public enum NetworkReachability
     {
         NotReachable,
-        ReachableViaCarrierDataNetwork,
         ReachableViaLocalAreaNetwork
     }
 
@@ -36,7 +35,7 @@ namespace UnityEngine
         public static bool isEditor => false;
 
         // Settable here so a host can play offline.
-        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+        public static NetworkReachability internetReachability { get; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         public static int targetFrameRate { get; set; } = -1;
 
@@ -64,7 +63,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
         Escape = 27
     }
 

@@ -32,8 +32,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => Clone(original, null, null);
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => Clone(original, parent, null);
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
             => Clone(original, null, (position, rotation));
 

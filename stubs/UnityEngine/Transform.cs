@@ -88,8 +88,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 right => rotation * Vector3.right;
-
         public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
 
         public Vector3 TransformPoint(Vector3 p)

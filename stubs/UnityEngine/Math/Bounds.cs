@@ -12,19 +12,8 @@ namespace UnityEngine
             extents = size * 0.5f;
         }
 
-        public Vector3 size
-        {
-            get { return extents * 2; }
-            set { extents = value * 0.5f; }
-        }
-
         public Vector3 min => center - extents;
         public Vector3 max => center + extents;
-
-        public bool Contains(Vector3 p)
-        {
-            return p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
-        }
 
         public override string ToString() => $"Center: {center}, Extents: {extents}";
     }

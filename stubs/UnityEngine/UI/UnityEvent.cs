@@ -16,11 +16,6 @@ namespace UnityEngine.Events
             listeners.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            listeners.Remove(call);
-        }
-
         // Calls over a snapshot, so listeners may change the list while it is being invoked.
         public void Invoke()
         {
