@@ -331,13 +331,16 @@ namespace Gamelogic.Grids2
             Vector3 bestPosition = CellPosition(best);
             flowerObject.transform.position = new Vector3(flowerObject.transform.position.x - drop.x + bestPosition.x, flowerObject.transform.position.y - drop.y + bestPosition.y, bestPosition.z);
 
-            // 심은 칸은 더 고를 수 없고, 고르던 꽃은 손가락으로 심을 때처럼 끝낸다
-            grid[best].SetState(false);
-            RefreshCells();
+            // 고르던 꽃은 손가락으로 심을 때처럼 끝내고, 다른 일 중이면 심은 칸만 더 고를 수 없게 한다
             if (clickMode == CLICK_MODE.PICK)
             {
                 ResetCells(false);
                 M_EventManager.Instance.PostNotification(EVENT_TYPE.CREATE_FLOWER_SEND_UI, this, null);
+            }
+            else
+            {
+                grid[best].SetState(false);
+                RefreshCells();
             }
             return best;
         }
