@@ -50,7 +50,8 @@ public class O_Bullet : MonoBehaviour, IEventListener
 	{
 		if (param)
         {
-			ballRigidbody.velocity = Vector2.zero;
+			// Sleep also drops a launch force not yet applied (a bullet fired just before the pause).
+			ballRigidbody.Sleep();
         }
 		else if(!param)
         {

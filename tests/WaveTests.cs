@@ -130,7 +130,7 @@ public class WaveTests : GameTest {
         for (int f = 0; f < 60 * 30 && again == null; f++) {
             Engine.Frame();
             foreach (var b in bullets) {
-                if (b.activeSelf && used.Contains(b) && b.GetComponent<Rigidbody2D>().velocity.magnitude > 0) again = b;   // launched
+                if (b.activeSelf && used.Contains(b)) again = b;   // launched this frame: its force not yet applied
                 else if (b.activeSelf) flying.Add(b);
                 else if (flying.Remove(b)) used.Add(b);
             }

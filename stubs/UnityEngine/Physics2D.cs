@@ -95,6 +95,13 @@ namespace UnityEngine
 
         public void AddForce(Vector2 force) => this.force += force;
 
+        // Puts the body at rest: no velocity and no force left waiting for the next step (AddForce wakes it).
+        public void Sleep()
+        {
+            velocity = Vector2.zero;
+            force = Vector2.zero;
+        }
+
         internal void Move(float dt)
         {
             velocity += force * (dt / mass);
