@@ -459,7 +459,7 @@ public class O_Flower : MonoBehaviour, IEventListener
 					}
 
 					// Pooled bullets exist only for BACK, FAST and SPLASH. If the pool has none
-					// free, TryGetNextObject leaves bullet null.
+					// free, TryGetNextObject leaves bullet null and the shot is tried again next frame.
 					if( nearBug != null && this.kind != CANNON_KIND.AGGRO && this.kind != CANNON_KIND.POISON )
 					{
 						// 방향 벡터.
@@ -482,6 +482,12 @@ public class O_Flower : MonoBehaviour, IEventListener
 							case CANNON_KIND.SPLASH:
 								this.bulletSplash.TryGetNextObject( this.cannonObject.transform.position + ( dir.normalized * 0.1f ), Quaternion.identity, out bullet );
 								break;
+						}
+
+						if( bullet == null )
+						{
+							yield return null;
+							continue;
 						}
 
 						bullet.GetComponent<O_Bullet>().launchPos = this.transform.position;

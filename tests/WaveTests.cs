@@ -142,6 +142,21 @@ public class WaveTests : GameTest {
     }
 
     [Fact]
+    public void AFlowerFindingItsBulletPoolEmptyFiresOnceABulletIsFree() {
+        Continue(new DBData { flowerList = { Flower(KIND.FAST, 3, 5) } });
+        var pool = GameObject.Find("O_BulletFast").GetComponent<EZObjectPools.EZObjectPool>();
+        var held = new List<GameObject>();
+        while (pool.TryGetNextObject(Vector3.zero, Quaternion.identity, out GameObject b)) held.Add(b);
+        Run("press PlayButton");
+        Transform flower = Flowers()[0].transform, bug = Bugs()[0].transform;
+        for (int f = 0; f < 60 * 20 && Vector3.Distance(flower.position, bug.position) > 2.5f; f++) Engine.Frame();
+        Run("wait 0.5");
+        held.ForEach(b => b.SetActive(false));
+        Run("wait 0.5");
+        Assert.Equal("200", Text("WaterText"));   // the bug shot
+    }
+
+    [Fact]
     public void Job12_AnUndefendedMotherEndsTheRun() {
         Continue(new DBData { wave = 12, motherHp = 1, flowerList = { Flower(KIND.FAST, 0, 8) } });
         Run("press PlayButton");
