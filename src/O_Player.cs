@@ -91,6 +91,8 @@ public class O_Player : MonoBehaviour, IEventListener
 	private void OnStartGame ()
 	{
 		// 캐논 돌리기.
+		// The spin started by INIT_GAME or an earlier START_GAME is replaced, not stacked.
+		this.transform.DOKill();
 		this.transform.DORotate( new Vector3( 0.0f, 0.0f, 360.0f ), 8.0f, RotateMode.FastBeyond360 ).SetLoops( -1 ).SetEase( AnimationCurve.Linear( 0, 0, 1, 1 ) );
 	}
 }

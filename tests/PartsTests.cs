@@ -1,4 +1,5 @@
 using System.Linq;
+using DG.Tweening;
 using UnityEngine;
 using Xunit;
 using ZennoVia;
@@ -66,6 +67,9 @@ public class PartsTests : GameTest {
         for (int i = 1; i <= 3; i++) {
             Assert.Same(blue, GameObject.Find("O_ClickPosition" + i).GetComponent<SpriteRenderer>().sprite);
         }
+        // A wave's start keeps one spin going (DOPause counts the spins it pauses).
+        Run("press PlayButton");
+        Assert.Equal(1, GameObject.Find("O_Player").transform.DOPause());
     }
 
     [Fact]

@@ -53,6 +53,21 @@ namespace DG.Tweening
             return n;
         }
 
+        // Kills every live tween of the target; returns how many were killed.
+        internal static int Kill(Object target)
+        {
+            int n = 0;
+            foreach (Tweener t in tweens)
+            {
+                if (!t.done && ReferenceEquals(t.target, target))
+                {
+                    t.done = true;
+                    n++;
+                }
+            }
+            return n;
+        }
+
         static void Update()
         {
             // Snapshot: callbacks start new tweens, which join from the next frame.

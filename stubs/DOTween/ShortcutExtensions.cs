@@ -175,6 +175,11 @@ namespace DG.Tweening
             }).SetEase(Ease.Linear);
         }
 
+        public static int DOKill(this Component target)
+        {
+            return DOTween.Kill(target);
+        }
+
         public static int DOPause(this Component target)
         {
             return DOTween.SetPaused(target, true);
