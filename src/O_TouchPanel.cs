@@ -341,6 +341,7 @@ public class O_TouchPanel : MonoBehaviour, IPointerClickHandler, IEventListener
 
                     if (SettingVar.PLAYER_RADIUS < Vector2.Distance(SettingVar.PLAYER_POSITION, projectPoint))
                     {
+                        firstLineObject.GetComponent<SpriteRenderer>().enabled = true;
                         firstLineObject.GetComponent<BoxCollider2D>().enabled = true;
                         //길이 늘이기
                         firstLineObject.transform.DOScaleY(worldDist * 1.15f, 0);
