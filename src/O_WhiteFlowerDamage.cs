@@ -68,6 +68,7 @@ public class O_WhiteFlowerDamage : MonoBehaviour, IEventListener
         else
         {
             damageCor = StartCoroutine(DamageCor());
+            isDoing = true;
         }
     }
 
@@ -133,6 +134,8 @@ public class O_WhiteFlowerDamage : MonoBehaviour, IEventListener
             gameObject.GetComponent<O_Flower>().HitFlower();
             yield return new WaitForSeconds(SettingVar.WHITE_FLOWER_DAMAGE_DELAY);
         }
+        // The cycle ended a full delay after its last hit: the next one hits at once.
+        timer = 0;
         isDoing = false;
     }
 }

@@ -57,6 +57,8 @@ public class GridTests : GameTest {
         Assert.Equal("2,3 3,3 4,3", Cells(line));
         Assert.Equal(Cell(4, 3).transform.position, line.GetComponent<LineRenderer>().GetPosition(1));
         Assert.True(line.GetComponent<BoxCollider2D>().enabled);
+        // An edit's pause and resume long before the bug comes leave no wait behind for its first hit.
+        Run("press PossiblePanel", "press BottomBackButton", "wait 8");
 
         // With this seed the wave's one bug comes from the bottom edge, straight at the wall below the mother.
         UnityEngine.Random.InitState(13);
@@ -73,6 +75,17 @@ public class GridTests : GameTest {
         }
         Assert.True(Math.Abs(crossX) > 0.9f, "the bug passed the wall's row at x " + crossX);
         Assert.True(line.hp < SettingVar.FIRST_FLOWER_HP);
+    }
+
+    // An edit paused the wave before the bug reached the wall: the wall is hurt once per delay.
+    [Fact]
+    public void ALineFlowerResumedFromAnEditIsHurtOncePerDelay() {
+        StartRun();
+        Run("press PossiblePanel", "press CreateLineButton", "cell 2 3", "cell 4 3", "press BottomBackButton");
+        var line = Flowers().Single();
+        UnityEngine.Random.InitState(13);
+        Run("press PlayButton", "wait 3", "press PossiblePanel", "press PlayButton", "wait 9");
+        Assert.Equal(SettingVar.FIRST_FLOWER_HP - 1, line.hp);
     }
 
     [Fact]
