@@ -55,9 +55,9 @@ public class O_Bullet : MonoBehaviour, IEventListener
         }
 		else if(!param)
         {
-			// Unpausing re-applies the launch force along transform.up. Pausing zeroed the
-			// velocity, so the bullet resumes at normal speed even when fast-play was on.
-			ballRigidbody.AddForce(transform.up * SettingVar.BALL_VELOCITY);
+			// Unpausing re-applies the launch force along transform.up, times FAST_SPEED while
+			// fast-play is on, as at launch.
+			ballRigidbody.AddForce(transform.up * SettingVar.BALL_VELOCITY * (M_GameManager.Instance.isFast ? SettingVar.FAST_SPEED : 1));
 		}
 	}
 	void OnFastSpeed(bool param)

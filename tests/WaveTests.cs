@@ -142,6 +142,21 @@ public class WaveTests : GameTest {
     }
 
     [Fact]
+    public void ABulletResumedOnFastKeepsItsFastSpeed() {
+        Continue(new DBData { flowerList = { Flower(KIND.FAST, 3, 5) } });
+        Run("press PlayButton", "press FastButton");
+        Rigidbody2D bullet = null;
+        for (int f = 0; f < 60 * 20 && bullet == null; f++) {
+            Engine.Frame();
+            bullet = Engine.AllGameObjects().Where(g => g.activeInHierarchy && g.GetComponent<O_Bullet>() != null)
+                .Select(g => g.GetComponent<Rigidbody2D>()).FirstOrDefault(b => b.velocity.magnitude > 0);
+        }
+        float speed = bullet.velocity.magnitude;
+        Run("press Pause", "wait 0.1", "press ResumeButton", "wait 0.05");
+        Assert.Equal(speed, bullet.velocity.magnitude, 1);
+    }
+
+    [Fact]
     public void AFlowerFindingItsBulletPoolEmptyFiresOnceABulletIsFree() {
         Continue(new DBData { flowerList = { Flower(KIND.FAST, 3, 5) } });
         var pool = GameObject.Find("O_BulletFast").GetComponent<EZObjectPools.EZObjectPool>();
