@@ -567,12 +567,15 @@ public class O_Creator : MonoBehaviour, IEventListener
         // Pooled blood keeps the scale and alpha from its last use. They are reset instantly here
         // before the grow-in.
         bloodPool.TryGetNextObject(position, Quaternion.identity, out tmpPrefab);
+        // With every blood in use, none is drawn.
+        if (tmpPrefab == null)
+            return;
         tmpPrefab.transform.DOScale(0, 0);
         tmpPrefab.transform.GetComponent<SpriteRenderer>().DOFade(1, 0);
 
         // Random.Range with two ints excludes the upper bound, so only sprites 0 and 1 are picked.
         tmpPrefab.GetComponent<SpriteRenderer>().sprite = blackBlood[Random.Range(0, 2)];
-        tmpPrefab.transform.up = characterPos.transform.position + tmpPrefab.transform.position;
+        tmpPrefab.transform.up = tmpPrefab.transform.position - characterPos.transform.position;
 
         tmpPrefab.transform.DOScale(0.8f, 0.1f);
         tmpPrefab.GetComponent<SpriteRenderer>().DOFade(0, 3.0f).OnComplete(() =>
@@ -585,7 +588,7 @@ public class O_Creator : MonoBehaviour, IEventListener
     public IEnumerator OnItemStop()
     {
         // Stops spawning and holds bugs for 8 one-second ticks, then lets them move toward their
-        // destination again.
+        // destination again and spawns the rest of the wave, as a resume after a pause does.
         stopTimer = 8;
         M_EventManager.Instance.PostNotification(EVENT_TYPE.SET_IS_DESTINATION, this, false);
         StopCoroutine(createBlockCoroutine);
@@ -595,6 +598,8 @@ public class O_Creator : MonoBehaviour, IEventListener
             stopTimer--;
         }
         M_EventManager.Instance.PostNotification(EVENT_TYPE.SET_IS_DESTINATION, this, true);
+        timer = SettingVar.BLOCK_TERM - tmpTimer;
+        createBlockCoroutine = StartCoroutine(CreateBlock());
 
     }
 
@@ -645,6 +650,8 @@ public class O_Creator : MonoBehaviour, IEventListener
     {
         GameObject tmpPrefab;
         bloodPool.TryGetNextObject(param.position, Quaternion.identity, out tmpPrefab);
+        if (tmpPrefab == null)
+            return;
         // Resets the reused pool object the same way as black blood. bloodKind indexes the
         // four-sprite colour arrays, so it must be 0 to 3.
         tmpPrefab.transform.DOScale(0, 0);

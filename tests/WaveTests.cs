@@ -157,11 +157,13 @@ public class WaveTests : GameTest {
     }
 
     [Fact]
-    public void AFlowerFindingItsBulletPoolEmptyFiresOnceABulletIsFree() {
+    public void AFlowerFindingItsBulletPoolEmptyFiresOnceABulletIsFree_AndHitsWithNoBloodFree() {
         Continue(new DBData { flowerList = { Flower(KIND.FAST, 3, 5) } });
         var pool = GameObject.Find("O_BulletFast").GetComponent<EZObjectPools.EZObjectPool>();
+        var blood = GameObject.Find("O_BloodPool").GetComponent<EZObjectPools.EZObjectPool>();
         var held = new List<GameObject>();
         while (pool.TryGetNextObject(Vector3.zero, Quaternion.identity, out GameObject b)) held.Add(b);
+        while (blood.TryGetNextObject(Vector3.zero, Quaternion.identity, out GameObject b)) { }
         Run("press PlayButton");
         Transform flower = Flowers()[0].transform, bug = Bugs()[0].transform;
         for (int f = 0; f < 60 * 20 && Vector3.Distance(flower.position, bug.position) > 2.5f; f++) Engine.Frame();
