@@ -119,7 +119,7 @@ public class M_DataManager : MonoBehaviour, IEventListener {
     public void OnDataRoad() {
         BinaryFormatter bf = new BinaryFormatter();
         if (File.Exists(Application.persistentDataPath + "/playerData.dat")) {
-            FileStream file = File.Open(Application.persistentDataPath + "/playerData.dat", FileMode.Open);
+            using FileStream file = File.Open(Application.persistentDataPath + "/playerData.dat", FileMode.Open);
             if (file != null && file.Length > 0) {
                 DBData tmp = (DBData)bf.Deserialize(file);
                 dbData = tmp;
@@ -277,7 +277,7 @@ public class M_DataManager : MonoBehaviour, IEventListener {
     void OnUserRoad() {
         BinaryFormatter bf = new BinaryFormatter();
         if (File.Exists(Application.persistentDataPath + "/playerUser.dat")) {
-            FileStream file = File.Open(Application.persistentDataPath + "/playerUser.dat", FileMode.Open);
+            using FileStream file = File.Open(Application.persistentDataPath + "/playerUser.dat", FileMode.Open);
             if (file != null && file.Length > 0) {
                 DBUser tmp = (DBUser)bf.Deserialize(file);
                 dbUser = tmp;
