@@ -78,8 +78,6 @@ public class ADSManager : MonoBehaviour
 
     public void ShowRewardVideo()
     {
-        M_SoundManager.Instance.BGM.Stop();
-
         if (Supersonic.Agent.isRewardedVideoAvailable())
         {
             Supersonic.Agent.showRewardedVideo();
@@ -100,9 +98,13 @@ public class ADSManager : MonoBehaviour
         M_UIManager.Instance.Reward();     
     }
 
+    // The music stopped when the video opened comes back however the video ends.
     void RewardedVideoAdClosedEvent()
     {
-
+        if (!M_DataManager.Instance.dbUser.isBGMMute && !M_SoundManager.Instance.BGM.isPlaying)
+        {
+            M_SoundManager.Instance.BGM.Play();
+        }
     }
 
     #region RewardedVideoCallback
@@ -123,6 +125,7 @@ public class ADSManager : MonoBehaviour
     void RewardedVideoAdOpenedEvent()
     {
         Debug.Log("RewardedVideoAdOpenedEvent");
+        M_SoundManager.Instance.BGM.Stop();
     }
 
     void VideoAvailabilityChangedEvent(bool available)
