@@ -72,6 +72,7 @@ public class CrossMarketingManager : MonoBehaviour {
         {
             Debug.Log("WWW Error: " + www.error);
         }
+        www.Dispose();
     }
 
 
