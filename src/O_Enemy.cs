@@ -792,7 +792,9 @@ public class O_Enemy : MonoBehaviour, ZennoVia.IEventListener
 
 		poisonSprite.enabled = true;
 		// SetUpdate(true) runs the pulse on unscaled time. OnPause pauses it separately through
-		// DOPause on the sprite's transform.
+		// DOPause on the sprite's transform; a restart replaces the paused pulse, and DeadBug
+		// kills it.
+		poisonSprite.transform.DOKill();
 		poisonSprite.transform.DOScale(0.7f, 1.3f).SetLoops(-1, LoopType.Yoyo).SetUpdate(true);
 
 		while (true)
@@ -840,6 +842,7 @@ public class O_Enemy : MonoBehaviour, ZennoVia.IEventListener
     {
 		if(poisonCoroutine!= null)
 			StopCoroutine(poisonCoroutine);
+		poisonSprite.transform.DOKill();
 
 
         poisonCoroutine = null;
