@@ -2069,6 +2069,12 @@ public class M_UIManager : MonoBehaviour, IEventListener
 
         setsObject.GetComponent<O_Sets>().isTutorial = true;
         M_GameManager.Instance.isTutorial = true;
+        // Gauges are destroyed along with the maps, because they are children of a panel that
+        // survives the scene change.
+        for (int i = 0; i < gaugeParentPanel.transform.childCount; i++)
+        {
+            Destroy(gaugeParentPanel.transform.GetChild(i).gameObject);
+        }
         flower_ObjectGrid.Clear();
         flower_ObjectGauge.Clear();
 
