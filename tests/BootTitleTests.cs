@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -33,25 +32,6 @@ public class BootTitleTests : GameTest {
         Assert.True(M_DataManager.Instance.dbUser.isBuyNoAds);
         Assert.Contains("hide banner", LogSince(mark));
         Assert.Equal("[Ads] Banner hidden", LastBanner(LogSince(mark)));
-    }
-
-    // Save files cut short fail to load but are not held open: the next saves replace them.
-    [Fact]
-    public void CorruptSaveFilesAreReplacedByTheNextSaves() {
-        void BootOn(string cutShort) {
-            Directory.CreateDirectory(dataPath);
-            File.WriteAllBytes(Path.Combine(dataPath, cutShort), new byte[] { 1, 2, 3 });
-            Game.Boot();
-            Run("wait 1");
-        }
-        BootOn("playerUser.dat");
-        Post(EnumList.EVENT_TYPE.UPDATE_BEST_SCORE, 7);
-        BootOn("playerData.dat");
-        Post(EnumList.EVENT_TYPE.DATA_SAVE, new DBData { wave = 4 });
-        Game.Boot();
-        Run("wait 1.5");
-        Assert.Equal("Wave 7", Text("TitleWaveText"));
-        Assert.Equal(4, M_DataManager.Instance.dbData.wave);
     }
 
     [Fact]

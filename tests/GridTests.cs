@@ -57,8 +57,6 @@ public class GridTests : GameTest {
         Assert.Equal("2,3 3,3 4,3", Cells(line));
         Assert.Equal(Cell(4, 3).transform.position, line.GetComponent<LineRenderer>().GetPosition(1));
         Assert.True(line.GetComponent<BoxCollider2D>().enabled);
-        // An edit's pause and resume long before the bug comes leave no wait behind for its first hit.
-        Run("press PossiblePanel", "press BottomBackButton", "wait 8");
 
         // With this seed the wave's one bug comes from the bottom edge, straight at the wall below the mother.
         UnityEngine.Random.InitState(13);

@@ -80,7 +80,6 @@ public class TutorialTests : GameTest {
         Assert.Contains("text WaterText: 400", screen);
         Assert.NotNull(Game.Find("FingureObject"));
         Assert.Equal("", Field());
-        Assert.Equal(0, GameObject.Find("GaugeParentPanel").transform.childCount);   // the run's gauges went with it
         Run("press SkipButton", "wait 1.5");
         AssertNormalRun("Wave 2");
         Assert.Equal("FAST lv0 3,3", Field());

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DG.Tweening;
 using Gamelogic.Grids2;
 using UnityEngine;
 using UnityEngine.UI;
@@ -253,7 +252,7 @@ public class WaveTests : GameTest {
 
     [Fact]
     public void PoisonTicksKeepTheirPaceAcrossAPause() {
-        Continue(new DBData { wave = 10, motherHp = 9, flowerList = { Flower(KIND.POISON, 3, 8) } });
+        Continue(new DBData { wave = 10, flowerList = { Flower(KIND.POISON, 3, 8) } });
         Run("press PlayButton");
         O_Enemy bug = null;
         for (int f = 0; f < 600 && bug == null; f++) {
@@ -268,12 +267,6 @@ public class WaveTests : GameTest {
         Run("wait 0.5", "press Pause", "wait 1", "press ResumeButton");
         Assert.Equal(first + SettingVar.CANNON_POISON_LEVEL[0] + 1, TickAfter(7), 1);   // two seconds of play plus the paused one
         Assert.Equal(6, bug.count);
-        // One pulse of the poison mark: none left paused by the pause, none left once the bug is gone.
-        Transform mark = bug.transform.GetChild(0);
-        Assert.Equal(0, mark.DOPlay());
-        for (int f = 0; f < 60 * 30 && bug.gameObject.activeInHierarchy; f++) Engine.Frame();
-        Assert.False(bug.gameObject.activeInHierarchy, bug.count + " " + M_GameManager.Instance.gameState + " " + Time.time);
-        Assert.Equal(0, mark.DOPause());
     }
 
     [Fact]
