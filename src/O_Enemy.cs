@@ -834,7 +834,7 @@ public class O_Enemy : MonoBehaviour, ZennoVia.IEventListener
 	}
 
 	/// <summary>
-	/// The poison coroutine is stopped and cleared before the parent is hidden, so a later
+	/// The poison coroutine is stopped and cleared, and its pulse killed, before the parent is hidden, so a later
 	/// OnPause(false) will not restart it. The object stays pooled and must be set up again through
 	/// Init.
 	/// </summary>
