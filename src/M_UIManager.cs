@@ -1713,7 +1713,7 @@ public class M_UIManager : MonoBehaviour, IEventListener
         M_EventManager.Instance.PostNotification(EVENT_TYPE.USER_ROAD, this, null);
         M_EventManager.Instance.PostNotification(EVENT_TYPE.DATA_ROAD, this, null);
         oneMoreButton.image.DOColor(Color.white,0);
-        M_EventManager.Instance.PostNotification(EVENT_TYPE.CHANGE_SCENE, this, (int)1);
+        M_EventManager.Instance.PostNotification(EVENT_TYPE.CHANGE_SCENE, this, 1);
         Time.timeScale = 1;
         DOTween.timeScale = 1;
     }
@@ -1768,7 +1768,7 @@ public class M_UIManager : MonoBehaviour, IEventListener
         {
             Destroy(gaugeParentPanel.transform.GetChild(i).gameObject);
         }
-        M_EventManager.Instance.PostNotification(EVENT_TYPE.CHANGE_SCENE, this, (int)0);
+        M_EventManager.Instance.PostNotification(EVENT_TYPE.CHANGE_SCENE, this, 0);
         Time.timeScale = 1;
         DOTween.timeScale = 1;
     }
@@ -2556,7 +2556,7 @@ public class M_UIManager : MonoBehaviour, IEventListener
     {
         M_GameManager.Instance.nowCannon = (CANNON_KIND)cannonKind;
         Time.timeScale = 1;
-        M_EventManager.Instance.PostNotification(EVENT_TYPE.CHANGE_SCENE, this, (int)0);
+        M_EventManager.Instance.PostNotification(EVENT_TYPE.CHANGE_SCENE, this, 0);
     }
 
     public void ClickPickFlower(int cannonKind)
@@ -2851,7 +2851,7 @@ public class M_UIManager : MonoBehaviour, IEventListener
             }
         }
 
-        M_EventManager.Instance.PostNotification(EVENT_TYPE.CHANGE_SCENE, this, (int)1);
+        M_EventManager.Instance.PostNotification(EVENT_TYPE.CHANGE_SCENE, this, 1);
         Time.timeScale = 1;
         DOTween.timeScale = 1;
         gameOverImage[0].transform.DOMove(firstGameOverImage[0], 0.25f).SetUpdate(true).OnComplete(() => { gameOverPanel.SetActive(false); });

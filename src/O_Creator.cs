@@ -723,17 +723,17 @@ public class O_Creator : MonoBehaviour, IEventListener
         // health, for example 20 at wave 20.
         if(wave == 10)
         {
-            InitBossBug((Vector2)Camera.main.ScreenToWorldPoint(new Vector2(0, Random.Range(Screen.height * 0.2f, Screen.height * 0.8f))), 8, 1.2f);
-            InitBossBug((Vector2)Camera.main.ScreenToWorldPoint(new Vector2(Screen.width, Random.Range(Screen.height * 0.2f, Screen.height * 0.8f))), 8, 1.2f);
-            InitBossBug((Vector2)Camera.main.ScreenToWorldPoint(new Vector2(Random.Range(Screen.width * 0.2f, Screen.width * 0.8f), 0)), 8, 1.2f);
-            InitBossBug((Vector2)Camera.main.ScreenToWorldPoint(new Vector2(Random.Range(Screen.width * 0.2f, Screen.width * 0.8f), Screen.height)), 8, 1.2f);
+            InitBossBug(Camera.main.ScreenToWorldPoint(new Vector2(0, Random.Range(Screen.height * 0.2f, Screen.height * 0.8f))), 8, 1.2f);
+            InitBossBug(Camera.main.ScreenToWorldPoint(new Vector2(Screen.width, Random.Range(Screen.height * 0.2f, Screen.height * 0.8f))), 8, 1.2f);
+            InitBossBug(Camera.main.ScreenToWorldPoint(new Vector2(Random.Range(Screen.width * 0.2f, Screen.width * 0.8f), 0)), 8, 1.2f);
+            InitBossBug(Camera.main.ScreenToWorldPoint(new Vector2(Random.Range(Screen.width * 0.2f, Screen.width * 0.8f), Screen.height)), 8, 1.2f);
         }
         else
         {
-            InitBossBug((Vector2)Camera.main.ScreenToWorldPoint(new Vector2(0, Random.Range(Screen.height * 0.2f, Screen.height * 0.8f))), wave, 1.2f);
-            InitBossBug((Vector2)Camera.main.ScreenToWorldPoint(new Vector2(Screen.width, Random.Range(Screen.height * 0.2f, Screen.height * 0.8f))), wave, 1.2f);
-            InitBossBug((Vector2)Camera.main.ScreenToWorldPoint(new Vector2(Random.Range(Screen.width * 0.2f, Screen.width * 0.8f), 0)), wave, 1.2f);
-            InitBossBug((Vector2)Camera.main.ScreenToWorldPoint(new Vector2(Random.Range(Screen.width * 0.2f, Screen.width * 0.8f), Screen.height)), wave, 1.2f);
+            InitBossBug(Camera.main.ScreenToWorldPoint(new Vector2(0, Random.Range(Screen.height * 0.2f, Screen.height * 0.8f))), wave, 1.2f);
+            InitBossBug(Camera.main.ScreenToWorldPoint(new Vector2(Screen.width, Random.Range(Screen.height * 0.2f, Screen.height * 0.8f))), wave, 1.2f);
+            InitBossBug(Camera.main.ScreenToWorldPoint(new Vector2(Random.Range(Screen.width * 0.2f, Screen.width * 0.8f), 0)), wave, 1.2f);
+            InitBossBug(Camera.main.ScreenToWorldPoint(new Vector2(Random.Range(Screen.width * 0.2f, Screen.width * 0.8f), Screen.height)), wave, 1.2f);
         }
 
         // All four bosses come in one call, so the boss loop in CreateBlock runs a single time.
@@ -799,23 +799,23 @@ public class O_Creator : MonoBehaviour, IEventListener
                 case 0:
                     // The top-edge spawn sits below the top of the screen by 0.15625 of the screen
                     // width, not on the edge itself.
-                    tmpScreenPos = new Vector2(Random.Range(0f, (float)Screen.width), Screen.height - Screen.width * 0.15625f);
-                    tmpMovePos = (Vector2)Camera.main.ScreenToWorldPoint(tmpScreenPos);
+                    tmpScreenPos = new Vector2(Random.Range(0f, Screen.width), Screen.height - Screen.width * 0.15625f);
+                    tmpMovePos = Camera.main.ScreenToWorldPoint(tmpScreenPos);
 
                     break;
                 case 1:
-                    tmpScreenPos = new Vector2(Screen.width, Random.Range(0f, (float)Screen.height));
-                    tmpMovePos = (Vector2)Camera.main.ScreenToWorldPoint(tmpScreenPos);
+                    tmpScreenPos = new Vector2(Screen.width, Random.Range(0f, Screen.height));
+                    tmpMovePos = Camera.main.ScreenToWorldPoint(tmpScreenPos);
 
                     break;
                 case 2:
-                    tmpScreenPos = new Vector2(Random.Range(0f, (float)Screen.width), 0);
-                    tmpMovePos = (Vector2)Camera.main.ScreenToWorldPoint(tmpScreenPos);
+                    tmpScreenPos = new Vector2(Random.Range(0f, Screen.width), 0);
+                    tmpMovePos = Camera.main.ScreenToWorldPoint(tmpScreenPos);
 
                     break;
                 case 3:
-                    tmpScreenPos = new Vector2(0, Random.Range(0f, (float)Screen.height));
-                    tmpMovePos = (Vector2)Camera.main.ScreenToWorldPoint(tmpScreenPos);
+                    tmpScreenPos = new Vector2(0, Random.Range(0f, Screen.height));
+                    tmpMovePos = Camera.main.ScreenToWorldPoint(tmpScreenPos);
 
                     break;
 
@@ -827,21 +827,21 @@ public class O_Creator : MonoBehaviour, IEventListener
             if (tutorialNum == 0 && M_GameManager.Instance.isTutorial == true)
             {
                 tmpScreenPos = new Vector2((Screen.height * 0.3f), 0);
-                tmpMovePos = (Vector2)Camera.main.ScreenToWorldPoint(tmpScreenPos);
+                tmpMovePos = Camera.main.ScreenToWorldPoint(tmpScreenPos);
                 tutorialNum++;
                 InitBug(tmpMovePos, 1);
             }
             else if (tutorialNum == 1 && M_GameManager.Instance.isTutorial == true)
             {
                 tmpScreenPos = new Vector2(Screen.width * 0.8f, Screen.height - Screen.width * 0.15625f);
-                tmpMovePos = (Vector2)Camera.main.ScreenToWorldPoint(tmpScreenPos);
+                tmpMovePos = Camera.main.ScreenToWorldPoint(tmpScreenPos);
                 tutorialNum++;
                 InitBug(tmpMovePos, 2);
             }
             else if(tutorialNum == 2 && M_GameManager.Instance.isTutorial == true)
             {
                 tmpScreenPos = new Vector2((Screen.width * 0.83f), Screen.height - Screen.width * 0.15625f);
-                tmpMovePos = (Vector2)Camera.main.ScreenToWorldPoint(tmpScreenPos);
+                tmpMovePos = Camera.main.ScreenToWorldPoint(tmpScreenPos);
                 InitBug(tmpMovePos, 0);
                 
             }

@@ -317,27 +317,27 @@ public class O_Flower : MonoBehaviour, IEventListener
 	/// </summary>
 	private void OnKillBug ( GameObject param )
 	{
-		if( this.bugList.Contains( ( GameObject )param ) )
+		if( this.bugList.Contains( param ) )
 		{
-			this.bugList.Remove( ( GameObject )param );
+			this.bugList.Remove( param );
 		}
 
-		if( this.inAggroBugList.Contains( ( GameObject )param ) )
+		if( this.inAggroBugList.Contains( param ) )
 		{
-			this.inAggroBugList.Remove( ( GameObject )param );
+			this.inAggroBugList.Remove( param );
 		}
 	}
 
 	private void OnDestroyBug ( GameObject param )
 	{
-		if( this.bugList.Contains( ( GameObject )param ) )
+		if( this.bugList.Contains( param ) )
 		{
-			this.bugList.Remove( ( GameObject )param );
+			this.bugList.Remove( param );
 		}
 
-		if( this.inAggroBugList.Contains( ( GameObject )param ) )
+		if( this.inAggroBugList.Contains( param ) )
 		{
-			this.inAggroBugList.Remove( ( GameObject )param );
+			this.inAggroBugList.Remove( param );
 		}
 	}
 
