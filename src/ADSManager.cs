@@ -130,7 +130,6 @@ public class ADSManager : MonoBehaviour
 
     void VideoAvailabilityChangedEvent(bool available)
     {
-        bool couldShowVideo = available;
     }
 
     void VideoStartEvent()
@@ -147,9 +146,7 @@ public class ADSManager : MonoBehaviour
 
     public void RequestInterstitialAdmob()
     {
-        string adUnitId = admobAndroid;
-
-        interstitial = new InterstitialAd(adUnitId);
+        interstitial = new InterstitialAd(admobAndroid);
 
         interstitial.LoadAd(request);
 
@@ -161,9 +158,7 @@ public class ADSManager : MonoBehaviour
 
     public void RequestBannerAdmob()
     {
-        string adUnitId = admobBannerAndroid;
-
-        bannerView = new BannerView(adUnitId, AdSize.Banner, AdPosition.Top);
+        bannerView = new BannerView(admobBannerAndroid, AdSize.Banner, AdPosition.Top);
         bannerView.LoadAd(request);
 
         bannerView.Hide();

@@ -121,8 +121,7 @@ public class M_DataManager : MonoBehaviour, IEventListener {
         if (File.Exists(Application.persistentDataPath + "/playerData.dat")) {
             using FileStream file = File.Open(Application.persistentDataPath + "/playerData.dat", FileMode.Open);
             if (file != null && file.Length > 0) {
-                DBData tmp = (DBData)bf.Deserialize(file);
-                dbData = tmp;
+                dbData = (DBData)bf.Deserialize(file);
             } else {
                 dbData.water = SettingVar.FIRST_WATER;
                 dbData.wave = 1;
@@ -279,8 +278,7 @@ public class M_DataManager : MonoBehaviour, IEventListener {
         if (File.Exists(Application.persistentDataPath + "/playerUser.dat")) {
             using FileStream file = File.Open(Application.persistentDataPath + "/playerUser.dat", FileMode.Open);
             if (file != null && file.Length > 0) {
-                DBUser tmp = (DBUser)bf.Deserialize(file);
-                dbUser = tmp;
+                dbUser = (DBUser)bf.Deserialize(file);
             } else {
                 dbUser = new DBUser();
                 dbUser.isBGMMute = false;

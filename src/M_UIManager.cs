@@ -813,12 +813,8 @@ public class M_UIManager : MonoBehaviour, IEventListener
 
         // Flowers are tinted black over GAME_OVER_STOP_DELAY on unscaled time. Line flowers tint
         // their LineRenderer and two child sprites instead of their own sprite.
-        Dictionary<GameObject, GameObject>.Enumerator tmpEnumerator = flower_ObjectGauge.GetEnumerator();
-
-        while (tmpEnumerator.MoveNext())
+        foreach (GameObject flowerObject in flower_ObjectGauge.Keys)
         {
-            var flowerObject = tmpEnumerator.Current.Key;
-
             if (flowerObject.GetComponent<O_Flower>().kind != CANNON_KIND.LINE)
             {
                 flowerObject.GetComponent<SpriteRenderer>().DOColor(Color.black, SettingVar.GAME_OVER_STOP_DELAY).SetUpdate(true);
@@ -1381,10 +1377,9 @@ public class M_UIManager : MonoBehaviour, IEventListener
         tmpGauge.transform.GetChild(0).GetComponent<Image>().raycastTarget = false;
         tmpGauge.transform.GetChild(1).GetComponent<Image>().raycastTarget = false;
 
-        Transform tmp = tmpGauge.transform.GetChild(1).gameObject.GetComponent<Transform>();
         // Gauge width is hp as a fraction of FIRST_FLOWER_HP, applied instantly; for example, if
         // FIRST_FLOWER_HP were 5 and hp 3, the bar's X scale would be 0.6.
-        tmp.transform.DOScaleX(1f / SettingVar.FIRST_FLOWER_HP * param.hp, 0);
+        tmpGauge.transform.GetChild(1).DOScaleX(1f / SettingVar.FIRST_FLOWER_HP * param.hp, 0);
         // Line flowers skip the guide here. Their guide is raised separately, for example by the
         // tutorial steps.
         if (param.flowerObject.GetComponent<O_Flower>().kind!=CANNON_KIND.LINE)
@@ -1448,8 +1443,7 @@ public class M_UIManager : MonoBehaviour, IEventListener
     private void OnDamageGauge(GameObject param)
     {
         GameObject tmpGauge = flower_ObjectGauge[param].transform.GetChild(1).gameObject;
-        Transform tmp = tmpGauge.GetComponent<Transform>();
-        tmp.transform.DOScaleX(1f / SettingVar.FIRST_FLOWER_HP * param.GetComponent<O_Flower>().hp, 0);
+        tmpGauge.transform.DOScaleX(1f / SettingVar.FIRST_FLOWER_HP * param.GetComponent<O_Flower>().hp, 0);
 
         if(param.GetComponent < O_Flower>().kind != CANNON_KIND.LINE && param.GetComponent<O_Flower>().hp < SettingVar.FIRST_FLOWER_HP)
         {
@@ -1498,19 +1492,14 @@ public class M_UIManager : MonoBehaviour, IEventListener
 
     private void AllGaugeFullCharge()
     {
-        Dictionary<GameObject, GameObject>.Enumerator tmpEnumerator = flower_ObjectGauge.GetEnumerator();
-
-        while (tmpEnumerator.MoveNext())
+        foreach (GameObject flowerObject in flower_ObjectGauge.Keys)
         {
-            var flowerObject = tmpEnumerator.Current.Key;
-
             // This refills hp directly on every flower. It is used after a revive so the restarted
             // wave begins at full health.
             flowerObject.GetComponent<O_Flower>().hp = SettingVar.FIRST_FLOWER_HP;
 
             GameObject tmpGauge = flower_ObjectGauge[flowerObject].transform.GetChild(1).gameObject;
-            Transform tmp = tmpGauge.GetComponent<Transform>();
-            tmp.transform.DOScaleX(1, 0);
+            tmpGauge.transform.DOScaleX(1, 0);
             tmpGauge.gameObject.GetComponent<Image>().sprite = flowerGaugeColor[(int)flowerObject.GetComponent<O_Flower>().kind];
             tmpGauge.gameObject.GetComponent<Image>().color = Color.white;
         }
@@ -1518,13 +1507,9 @@ public class M_UIManager : MonoBehaviour, IEventListener
 
     private void OnSetLoadFlower()
     {
-        Dictionary<GameObject, GameObject>.Enumerator tmpEnumerator = flower_ObjectGauge.GetEnumerator();
-
-        while (tmpEnumerator.MoveNext())
+        foreach (GameObject flowerObject in flower_ObjectGauge.Keys)
         {
-            var flowerObject = tmpEnumerator.Current.Key;
-            Transform tmp = flower_ObjectGauge[flowerObject].transform.GetChild(1).gameObject.GetComponent<Transform>();
-            tmp.transform.DOScaleX(1f / SettingVar.FIRST_FLOWER_HP * (flowerObject.GetComponent<O_Flower>().hp), 0);
+            flower_ObjectGauge[flowerObject].transform.GetChild(1).DOScaleX(1f / SettingVar.FIRST_FLOWER_HP * (flowerObject.GetComponent<O_Flower>().hp), 0);
             flower_ObjectGauge[flowerObject].transform.GetChild(2).gameObject.GetComponent<Image>().sprite = lvSprite[flowerObject.GetComponent<O_Flower>().lv];
         }
 
@@ -1903,13 +1888,12 @@ public class M_UIManager : MonoBehaviour, IEventListener
 
         motherGauge.transform.GetChild(2).gameObject.SetActive(false);
 
-        Transform tmp = motherGauge.transform.GetChild(1).gameObject.GetComponent<Transform>();
-        tmp.transform.DOScaleX(1f / SettingVar.FIRST_MOTHER_HP * motherHp, 0);
+        motherGauge.transform.GetChild(1).DOScaleX(1f / SettingVar.FIRST_MOTHER_HP * motherHp, 0);
     }
 
     void OnChangeMotherGauge(bool isHeal)
     {
-        Transform tmp = motherGauge.transform.GetChild(1).gameObject.GetComponent<Transform>();
+        Transform tmp = motherGauge.transform.GetChild(1);
 
         if (!isHeal)//체력이 깎일때
         {
@@ -1925,13 +1909,13 @@ public class M_UIManager : MonoBehaviour, IEventListener
             // The bar is rescaled only while hp is 0 or more. Once GAME_OVER has fired, hp can
             // keep dropping below zero, and a negative X scale would flip the bar.
             if (motherHp >= 0)
-                tmp.transform.DOScaleX(1f / SettingVar.FIRST_MOTHER_HP * motherHp, 0);
+                tmp.DOScaleX(1f / SettingVar.FIRST_MOTHER_HP * motherHp, 0);
         }
         else//체력이 회복될 때
         {
             motherHp++;
             M_SoundManager.Instance.flowerHeal.Play();
-            tmp.transform.DOScaleX(1f / SettingVar.FIRST_MOTHER_HP * motherHp, 0);
+            tmp.DOScaleX(1f / SettingVar.FIRST_MOTHER_HP * motherHp, 0);
         }
     }
 

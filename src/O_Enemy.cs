@@ -226,8 +226,8 @@ public class O_Enemy : MonoBehaviour, ZennoVia.IEventListener
 
 		if (isAggroState)
 		{
-            AggroLine.GetComponent<LineRenderer>().SetPosition(0, trans.position);
-            AggroLine.GetComponent<LineRenderer>().SetPosition(1, aggroLinPosition);
+            AggroLine.SetPosition(0, trans.position);
+            AggroLine.SetPosition(1, aggroLinPosition);
 		}
 
 
@@ -771,12 +771,12 @@ public class O_Enemy : MonoBehaviour, ZennoVia.IEventListener
 
 		if (stunTime > 1.1f)
 		{
-			tmp.transform.DOShakePosition(stunTime, 0.01f, 10, 90, false, true).OnComplete(() => { isSetDestination = true; }); ;
+			tmp.transform.DOShakePosition(stunTime, 0.01f, 10, 90, false, true).OnComplete(() => { isSetDestination = true; });
 			return;
 		}
 		else
 		{
-			tmp.transform.DOShakePosition(stunTime, 0.05f, 10, 90, false, true).OnComplete(() => { isSetDestination = true; }); ;
+			tmp.transform.DOShakePosition(stunTime, 0.05f, 10, 90, false, true).OnComplete(() => { isSetDestination = true; });
 			return;
 		}
 	}
@@ -825,7 +825,7 @@ public class O_Enemy : MonoBehaviour, ZennoVia.IEventListener
 
 			this.gameObject.transform.DOPause();
 
-			this.gameObject.transform.DOShakePosition(0.2f, 0.05f, 10, 90, false, true).OnComplete(() => { isSetDestination = true; }); ;
+			this.gameObject.transform.DOShakePosition(0.2f, 0.05f, 10, 90, false, true).OnComplete(() => { isSetDestination = true; });
 
 			tmpTimer = 0;
 

@@ -313,14 +313,13 @@ namespace Gamelogic.Grids2
         // 씨앗을 끌어 심은 꽃: 떨어뜨린 곳에서 가장 가까운 빈 칸으로 옮긴다
         GridPoint2 DropGrid(GameObject flowerObject)
         {
-            Vector3 drop = dropPosition;
             GridPoint2 best = motherGrid;
             float bestDistance = float.MaxValue;
 
             foreach (var pair in grid)
             {
                 Vector3 cellPosition = pair.Value.transform.position;
-                float distance = (cellPosition.x - drop.x) * (cellPosition.x - drop.x) + (cellPosition.y - drop.y) * (cellPosition.y - drop.y);
+                float distance = (cellPosition.x - dropPosition.x) * (cellPosition.x - dropPosition.x) + (cellPosition.y - dropPosition.y) * (cellPosition.y - dropPosition.y);
                 if (IsFree(pair.Key, null) && distance < bestDistance)
                 {
                     best = pair.Key;
@@ -329,7 +328,7 @@ namespace Gamelogic.Grids2
             }
 
             Vector3 bestPosition = CellPosition(best);
-            flowerObject.transform.position = new Vector3(flowerObject.transform.position.x - drop.x + bestPosition.x, flowerObject.transform.position.y - drop.y + bestPosition.y, bestPosition.z);
+            flowerObject.transform.position = new Vector3(flowerObject.transform.position.x - dropPosition.x + bestPosition.x, flowerObject.transform.position.y - dropPosition.y + bestPosition.y, bestPosition.z);
 
             // 고르던 꽃은 손가락으로 심을 때처럼 끝내고, 다른 일 중이면 심은 칸만 더 고를 수 없게 한다
             if (clickMode == CLICK_MODE.PICK)
