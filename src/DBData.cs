@@ -9,7 +9,7 @@ public class DBData {
     public int[] flowerCreateCount = new int[6];
     public int[] flowerUpgradeWater = new int[] { 50, 50, 50, 50, 50, 50 };
     public List<flowerInfo> flowerList = new List<flowerInfo>();
-    public int motherHp = 3;
+    public int motherHp = SettingVar.FIRST_MOTHER_HP;
 }
 
 [System.Serializable]

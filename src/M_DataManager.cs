@@ -134,7 +134,7 @@ public class M_DataManager : MonoBehaviour, IEventListener {
 
                 dbData.flowerUpgradeWater = new int[6];
                 for (int i = 0; i < dbData.flowerUpgradeWater.Length; i++) {
-                    dbData.flowerUpgradeWater[i] = 50;
+                    dbData.flowerUpgradeWater[i] = SettingVar.FIRST_CREATE_FLOWER_WATER[i];
                 }
 
                 dbData.flowerList = new System.Collections.Generic.List<flowerInfo>();
@@ -161,7 +161,7 @@ public class M_DataManager : MonoBehaviour, IEventListener {
 
             dbData.flowerUpgradeWater = new int[6];
             for (int i = 0; i < dbData.flowerUpgradeWater.Length; i++) {
-                dbData.flowerUpgradeWater[i] = 50;
+                dbData.flowerUpgradeWater[i] = SettingVar.FIRST_CREATE_FLOWER_WATER[i];
             }
 
             dbData.flowerList = new System.Collections.Generic.List<flowerInfo>();

@@ -1004,7 +1004,7 @@ public class M_UIManager : MonoBehaviour, IEventListener
             }
             for (int i = 0; i < flowerUpgradeWater.Length; i++)
             {
-                flowerUpgradeWater[i] = 50;
+                flowerUpgradeWater[i] = SettingVar.FIRST_CREATE_FLOWER_WATER[i];
             }
         
             for (int i = 0; i < flowerUpgradeWater.Length; i++)
@@ -2419,13 +2419,13 @@ public class M_UIManager : MonoBehaviour, IEventListener
         flowerCreateCount[(int)tmp.kind]--;
         if (flowerCreateCount[(int)tmp.kind] == 0)
         {
-            flowerUpgradeWater[(int)tmp.kind] = 50;
+            flowerUpgradeWater[(int)tmp.kind] = SettingVar.FIRST_CREATE_FLOWER_WATER[(int)tmp.kind];
         }
         else if (flowerCreateCount[(int)tmp.kind] != 0)
         {
             // This undoes the last rise by subtracting CREATE_FLOWER_RISE_WATER times the count
             // that remains after the decrement. That is the same amount OnSpendWaterCreateFlower
-            // added when the count had that value. At zero the price resets to the flat 50.
+            // added when the count had that value. At zero the price resets to the first price.
             flowerUpgradeWater[(int)tmp.kind] = flowerUpgradeWater[(int)tmp.kind] - SettingVar.CREATE_FLOWER_RISE_WATER * flowerCreateCount[(int)tmp.kind];
         }
 
@@ -2473,7 +2473,7 @@ public class M_UIManager : MonoBehaviour, IEventListener
             
             if (tmpNowLv == 3)
             {
-                M_EventManager.Instance.PostNotification(EVENT_TYPE.UPDATE_IS_COMPLETE_FLOWER, this, 5);
+                M_EventManager.Instance.PostNotification(EVENT_TYPE.UPDATE_IS_COMPLETE_FLOWER, this, (int)CANNON_KIND.LINE);
             }
         }
 
@@ -2548,7 +2548,7 @@ public class M_UIManager : MonoBehaviour, IEventListener
         M_SoundManager.Instance.click.Play();
         PossibleClick();
         // Every create icon shrinks to 0.7, and only the newly picked one grows back to 1.
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < flowerCreateButton.Length; i++)
         {
             flowerCreateButton[i].transform.DOPause();
             flowerCreateButton[i].transform.DOScale(0.7f, 0.2f).SetUpdate(true);
@@ -2607,7 +2607,7 @@ public class M_UIManager : MonoBehaviour, IEventListener
 
     private void OnCreateFlowerSendUI()
     {
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < flowerCreateButton.Length; i++)
         {
             flowerCreateButton[i].transform.DOPause();
             flowerCreateButton[i].transform.DOScale(0.7f, 0.2f).SetUpdate(true);

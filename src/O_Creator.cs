@@ -431,8 +431,8 @@ public class O_Creator : MonoBehaviour, IEventListener
     {
         CreateWhiteFlowerSecond(param);
 
-        // Placing a line flower spends a fixed 5, while ordinary flowers pass their kind index.
-        M_EventManager.Instance.PostNotification(EVENT_TYPE.SPEND_WATER_CREATE_FLOWER, this, 5);
+        // Placing a line flower always passes the LINE kind index, as ordinary flowers pass theirs.
+        M_EventManager.Instance.PostNotification(EVENT_TYPE.SPEND_WATER_CREATE_FLOWER, this, (int)EnumList.CANNON_KIND.LINE);
     }
 
     void CreateWhiteFlowerSecond(Vector3 param)

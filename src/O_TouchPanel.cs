@@ -63,7 +63,7 @@ public class O_TouchPanel : MonoBehaviour, IPointerClickHandler, IEventListener
         clickPositionObject3 = GameObject.Find("O_ClickPosition3");
 
         //꽃 드래그 오브젝트들을 찾아옵니다.
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < dragObject.Length; i++)
         {
             dragObject[i] = GameObject.Find("DragObject" + i.ToString());
         }
