@@ -8,13 +8,13 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using static ZennoVia.EnumList;
 
-/// <sammary>
+/// <summary>
 /// <para>
 /// M_UIManager.cs
 /// - UI를 조절해주는 클래스
 /// - 게임매니저나 UI 이벤트함수는 다 이쪽에 연결하여 사용한다
 /// </para>
-/// </sammary>
+/// </summary>
 public class M_UIManager : MonoBehaviour, IEventListener
 {
     #region 상수
@@ -943,7 +943,7 @@ public class M_UIManager : MonoBehaviour, IEventListener
             tmpTutorialIndex = 1;
             fingureObject.transform.GetChild(0).transform.DOPause();
             fingureObject.transform.GetChild(0).transform.localScale = Vector3.one;
-            // The finger pulses with an endless yoyo scale on unscaled time. Tutoraial pauses it
+            // The finger pulses with an endless yoyo scale on unscaled time. Tutorial pauses it
             // again when it finishes.
             fingureObject.transform.GetChild(0).transform.DOScale(1.5f, 0.5f).SetLoops(-1, LoopType.Yoyo).SetUpdate(true);
 
@@ -1016,7 +1016,7 @@ public class M_UIManager : MonoBehaviour, IEventListener
 
             M_GameManager.Instance.isPause = false;
 
-            StartCoroutine(Tutoraial());
+            StartCoroutine(Tutorial());
 
             // isCompleteTutorial was fixed in Start from isFirst, so this re-posts the same
             // first-run state.
@@ -1040,7 +1040,7 @@ public class M_UIManager : MonoBehaviour, IEventListener
         M_EventManager.Instance.PostNotification(EVENT_TYPE.INIT_WAVE, this, null);
     }
 
-    public IEnumerator Tutoraial()
+    public IEnumerator Tutorial()
     {
         tutorialIndex = 1;
         tmpTutorialIndex = 1;
@@ -2017,7 +2017,7 @@ public class M_UIManager : MonoBehaviour, IEventListener
         flowerSelectPanel.SetActive(false);
         motherSelectPanel.SetActive(false);
 
-        // Forcing 26 stops the Tutoraial loop on its next check, so it does not keep driving the
+        // Forcing 26 stops the Tutorial loop on its next check, so it does not keep driving the
         // finger after a skip.
         tutorialIndex = 26;
         for (int i = 0; i < gaugeParentPanel.transform.childCount; i++)

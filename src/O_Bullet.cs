@@ -18,7 +18,7 @@ public class O_Bullet : MonoBehaviour, IEventListener
 
 	void OnDisable()
 	{
-		RemoneEventListener();
+		RemoveEventListener();
 	}
 
 	void InitEventListener()
@@ -27,7 +27,7 @@ public class O_Bullet : MonoBehaviour, IEventListener
 		M_EventManager.Instance.AddListener(EnumList.EVENT_TYPE.FAST_SPEED, OnEvent);
 	}
 
-	public void RemoneEventListener()
+	public void RemoveEventListener()
 	{
 		M_EventManager.Instance.RemoveListener(EnumList.EVENT_TYPE.PAUSE, OnEvent);
 		M_EventManager.Instance.RemoveListener(EnumList.EVENT_TYPE.FAST_SPEED, OnEvent);
@@ -83,7 +83,7 @@ public class O_Bullet : MonoBehaviour, IEventListener
 		// still partly visible.
 		if (screenPos.x > Screen.width || screenPos.x < 0 || screenPos.y > Screen.height || screenPos.y < 0)
 		{
-			RemoneEventListener();
+			RemoveEventListener();
 
 			gameObject.SetActive(false);
 		}

@@ -13,7 +13,7 @@ public class O_Creator : MonoBehaviour, IEventListener
     public int tutorialNum = 0;
 
     SpriteRenderer backgroundSprite;
-    GameObject bugParnet, motherBottom;
+    GameObject bugParent, motherBottom;
     Transform characterPos;
     public GameObject poisonGas;
     public GameObject bloodObject;
@@ -57,7 +57,7 @@ public class O_Creator : MonoBehaviour, IEventListener
 
         InitEventListener();
         characterPos = GameObject.Find("O_Hill").transform;
-        bugParnet = GameObject.Find("O_BugParent");
+        bugParent = GameObject.Find("O_BugParent");
         backgroundSprite = GameObject.Find("BackgroundSprite").GetComponent<SpriteRenderer>();
         wave = 0;
         motherBottom = GameObject.Find("MotherBottom");
@@ -250,11 +250,11 @@ public class O_Creator : MonoBehaviour, IEventListener
         // Destroy takes effect at the end of the frame, so childCount and GetChild stay stable
         // while this loop runs. Each bug is announced and unsubscribed before its root is
         // destroyed.
-        for (int i = 0; i < bugParnet.transform.childCount; i++)
+        for (int i = 0; i < bugParent.transform.childCount; i++)
         {
-            M_EventManager.Instance.PostNotification(EVENT_TYPE.DESTROY_BUG, this, bugParnet.transform.GetChild(i).GetChild(0).gameObject);
-            bugParnet.transform.GetChild(i).GetChild(0).gameObject.GetComponent<O_Enemy>().RemoveEventListener();
-            Destroy(bugParnet.transform.GetChild(i).gameObject);
+            M_EventManager.Instance.PostNotification(EVENT_TYPE.DESTROY_BUG, this, bugParent.transform.GetChild(i).GetChild(0).gameObject);
+            bugParent.transform.GetChild(i).GetChild(0).gameObject.GetComponent<O_Enemy>().RemoveEventListener();
+            Destroy(bugParent.transform.GetChild(i).gameObject);
         }
         
 
@@ -743,7 +743,7 @@ public class O_Creator : MonoBehaviour, IEventListener
 
     void InitBossBug(Vector2 createPos, int tmpHp, float tmpSpeed)
     {
-        GameObject prefab = Instantiate(bugPrefab[DecideBug()], createPos, Quaternion.identity, bugParnet.transform);
+        GameObject prefab = Instantiate(bugPrefab[DecideBug()], createPos, Quaternion.identity, bugParent.transform);
         O_Enemy control = prefab.GetComponentInChildren<O_Enemy>();
         control.Init();
         control.SetDestination(characterPos.transform.position);

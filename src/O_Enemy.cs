@@ -44,7 +44,7 @@ public class O_Enemy : MonoBehaviour, ZennoVia.IEventListener
 	public LineRenderer AggroLine;
 
 	private bool isRightTurn;
-	private float afterTrunAngle;
+	private float afterTurnAngle;
 
 	private bool isShouldSetDes;
 	private bool isShouldWidth;
@@ -52,7 +52,7 @@ public class O_Enemy : MonoBehaviour, ZennoVia.IEventListener
 	private float shouldValue;
 
 	private bool isTutorial;
-	private bool isTutorialExcute;
+	private bool isTutorialExecute;
 	public int isTutorialTop;
 
 	private readonly string BulletFastString = "BulletFast";
@@ -154,7 +154,7 @@ public class O_Enemy : MonoBehaviour, ZennoVia.IEventListener
 		shouldValue = 0.0f;
 
 		isTutorial = false;
-		isTutorialExcute = false;
+		isTutorialExecute = false;
 		isTutorialTop = 0;
 
 		isPauseBack = false;
@@ -195,7 +195,7 @@ public class O_Enemy : MonoBehaviour, ZennoVia.IEventListener
 		// The angle is measured against the direction away from the target (-upPos). If a 1.5
 		// degree turn brings up closer to that direction, the turn direction is flipped for the
 		// next step, so up keeps swinging back and forth around the direction toward playerPos.
-		float beforeTrunAngle = Vector3.Angle(trans.up, -upPos);
+		float beforeTurnAngle = Vector3.Angle(trans.up, -upPos);
 
 		if (isRightTurn) 
 		{
@@ -208,9 +208,9 @@ public class O_Enemy : MonoBehaviour, ZennoVia.IEventListener
 
 		upPos = playerPos - trans.position;
 
-		float afterTrunAngle = Vector3.Angle(trans.up, -upPos);
+		float afterTurnAngle = Vector3.Angle(trans.up, -upPos);
 
-		if (beforeTrunAngle > afterTrunAngle)
+		if (beforeTurnAngle > afterTurnAngle)
 		{
 			isRightTurn = !isRightTurn;
 		}
@@ -235,21 +235,21 @@ public class O_Enemy : MonoBehaviour, ZennoVia.IEventListener
 		// above 20% of the screen height; 2 fires when it drops below 80%.
 		if(isTutorial)
 		{
-			if(!isTutorialExcute)
+			if(!isTutorialExecute)
 			{
 				if(Camera.main.WorldToScreenPoint(trans.position).y > (Screen.height * 0.2f) && isTutorialTop==1)
 				{
 					M_EventManager.Instance.PostNotification(EVENT_TYPE.NEXT_TUTORIAL, this, null);
-					isTutorialExcute = true;
+					isTutorialExecute = true;
 				}
 			}
 
-			if(!isTutorialExcute)
+			if(!isTutorialExecute)
 			{
 				if(Camera.main.WorldToScreenPoint(trans.position).y < (Screen.height * 0.8f) && isTutorialTop==2)
 				{
 					M_EventManager.Instance.PostNotification(EVENT_TYPE.NEXT_TUTORIAL, this, null);
-					isTutorialExcute = true;
+					isTutorialExecute = true;
 				}
 			}
 		}
@@ -556,7 +556,7 @@ public class O_Enemy : MonoBehaviour, ZennoVia.IEventListener
 
 			// The bullet is recycled: it stops listening, is moved to (0, 15, 0) and is
 			// deactivated.
-			col.GetComponent<O_Bullet>().RemoneEventListener();
+			col.GetComponent<O_Bullet>().RemoveEventListener();
 			col.gameObject.transform.position = new Vector3(0, 15, 0);
 			col.gameObject.SetActive(false);
 		}
@@ -570,7 +570,7 @@ public class O_Enemy : MonoBehaviour, ZennoVia.IEventListener
 			// CANNON_BACK_LEVEL times 70. This bullet type does no Damage stun.
 			pausBack = new Vector2(col.transform.up.normalized.x, col.transform.up.normalized.y) * SettingVar.CANNON_BACK_LEVEL[col.GetComponent<O_Bullet>().lv] * 70.0f;
 			gameObject.GetComponent<Rigidbody2D>().AddForce(pausBack);
-			col.GetComponent<O_Bullet>().RemoneEventListener();
+			col.GetComponent<O_Bullet>().RemoveEventListener();
 			col.gameObject.transform.position = new Vector3(0, 15, 0);
 			col.gameObject.SetActive(false);
 
@@ -598,7 +598,7 @@ public class O_Enemy : MonoBehaviour, ZennoVia.IEventListener
 			// bug's position; anything tagged Bomb then hits bugs through the Bomb branch.
 			BombLevel bombLevel = new BombLevel(col.GetComponent<O_Bullet>().lv, this.transform.position);
             M_EventManager.Instance.PostNotification(ZennoVia.EnumList.EVENT_TYPE.BOMB, this, bombLevel);
-			col.GetComponent<O_Bullet>().RemoneEventListener();
+			col.GetComponent<O_Bullet>().RemoveEventListener();
 			col.gameObject.transform.position = new Vector3(0, 15, 0);
 			col.gameObject.SetActive(false);
 
