@@ -1391,7 +1391,7 @@ public class M_UIManager : MonoBehaviour, IEventListener
     private void OnGuideActive(FlowerObjectAndGrid param)
     {
         // Flowers in the upper half of the grid (Y above GRID_HEIGHT/2) use the bottom guide
-        // bubble, and the rest use the top one, presumably so the bubble stays on screen. Each
+        // bubble, and the rest use the top one, so the bubble stays on screen. Each
         // kind's guide shows only once until isGuideSeen is reset.
         if (param.grid.Y > SettingVar.GRID_HEIGHT / 2 &&!isGuideSeen[(int)param.flowerObject.GetComponent<O_Flower>().kind])
         {

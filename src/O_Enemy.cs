@@ -465,8 +465,8 @@ public class O_Enemy : MonoBehaviour, ZennoVia.IEventListener
 	}
 
 	/// <summary>
-	/// This is the only place shown that sets isTriggerPossible back to true, one second after the
-	/// coroutine starts. Wall detours are taken only while the flag is true.
+	/// Sets isTriggerPossible back to true one second after the coroutine starts (Init also resets
+	/// it). Wall detours are taken only while the flag is true.
 	/// </summary>
 	public IEnumerator IsTriggerPossibleToTrue()
 	{
@@ -758,8 +758,8 @@ public class O_Enemy : MonoBehaviour, ZennoVia.IEventListener
 
 	/// <summary>
 	/// Stops movement and shakes the bug; movement resumes only when the shake completes. A stun
-	/// longer than 1.1 seconds uses a weaker shake (0.01 instead of 0.05). Every caller shown
-	/// passes 0.5.
+	/// longer than 1.1 seconds uses a weaker shake (0.01 instead of 0.05). Every caller passes
+	/// 0.5.
 	/// </summary>
 	void Damage(GameObject tmp, float stunTime)
 	{
