@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 using ZennoVia;
 
-// Jobs 1, 2, 16, 19 (banner), 20, 21, 22: boot, the title screen and its buttons, the exit dialog.
+// Boot, the title screen and its buttons (sound, banner, promotion, links), the exit dialog.
 public class BootTitleTests : GameTest {
     static void Post(EnumList.EVENT_TYPE type, object param) {
         M_EventManager.Instance.PostNotification(type, null, param);
@@ -16,7 +16,7 @@ public class BootTitleTests : GameTest {
     static string LastBanner(string logged) => logged.Split('\n').Last(l => l.StartsWith("[Ads] Banner ")).Trim();
 
     [Fact]
-    public void Job1_BootLoadsUserDataShowsBannerByNoAdsAndOpensTitleOrSavedStage() {
+    public void BootLoadsUserDataShowsBannerByNoAdsAndOpensTitleOrSavedStage() {
         Game.Boot();
         Run("wait 1.5");
         Assert.NotNull(Game.Find("TitlePanel"));
@@ -24,7 +24,7 @@ public class BootTitleTests : GameTest {
         Assert.Equal("[Ads] Banner shown", LastBanner(log.ToString()));
 
         // A no-ads purchase, written through the data manager's own events (a boot into a saved run's
-        // stage: GridTests.Job15).
+        // stage: GridTests.ANewStartAfterAWaveClearContinuesTheSavedRun).
         Post(EnumList.EVENT_TYPE.UPDATE_IS_BUY_NO_ADS, true);
         int mark = log.ToString().Length;
         Game.Boot();
@@ -35,7 +35,7 @@ public class BootTitleTests : GameTest {
     }
 
     [Fact]
-    public void Job2_TitleFadesLogoPlaysBgmShowsBestWaveAndAnimatesArt() {
+    public void TitleFadesLogoPlaysBgmShowsBestWaveAndAnimatesArt() {
         Game.Boot();
         Run("wait 0.1");
         Post(EnumList.EVENT_TYPE.UPDATE_BEST_SCORE, 7);
@@ -64,7 +64,7 @@ public class BootTitleTests : GameTest {
     }
 
     [Fact]
-    public void Job16_SoundButtonsMuteAndTheMuteIsKeptAcrossRestarts() {
+    public void SoundButtonsMuteAndTheMuteIsKeptAcrossRestarts() {
         Game.Boot();
         Run("wait 1.5", "press MusicSoundButton", "press EffectSoundButton");
         Assert.Equal("BGMOff", Game.Find("MusicSoundButton").GetComponent<Image>().sprite.name);
@@ -81,7 +81,7 @@ public class BootTitleTests : GameTest {
     }
 
     [Fact]
-    public void Job20_PromotionIsFetchedAndShownOnTheSixthLaunch() {
+    public void PromotionIsFetchedAndShownOnTheSixthLaunch() {
         for (int launch = 1; launch <= 5; launch++) {
             Game.Boot();
             Run("wait 0.5");
@@ -101,7 +101,7 @@ public class BootTitleTests : GameTest {
     }
 
     [Fact]
-    public void Job21_EscapeOpensTheExitDialogYesClosesItNoQuits() {
+    public void EscapeOpensTheExitDialogYesClosesItNoQuits() {
         Game.Boot();
         Run("wait 1.5", "key Escape", "wait 0.3");
         Assert.NotNull(Game.Find("ExitPanel"));
@@ -113,7 +113,7 @@ public class BootTitleTests : GameTest {
     }
 
     [Fact]
-    public void Job22_LikeRateOpenUrlsCreditsToggleAndShareIsRequested() {
+    public void LikeRateOpenUrlsCreditsToggleAndShareIsRequested() {
         Game.Boot();
         Run("wait 1.5", "press LikeButton", "press RateButton");
         Assert.Contains("Application.OpenURL https://www.facebook.com/taltatix/", log.ToString());

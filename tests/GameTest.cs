@@ -3,7 +3,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 
-// Base of the job tests: a fresh save folder, the game booted in-process as the example boots it,
+// Base of the tests: a fresh save folder, the game booted in-process as the example boots it,
 // what the game logs captured, and the same random numbers every run.
 public abstract class GameTest : IDisposable {
     readonly TextWriter console = Console.Out;

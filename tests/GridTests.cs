@@ -7,7 +7,7 @@ using Xunit;
 using ZennoVia;
 using static ZennoVia.EnumList;
 
-// Jobs 5, 6, 7, 8, 9, 15 and the grid manager O_Sets: planting, the selected flower, the mother, saving and loading.
+// The grid manager O_Sets: planting, the selected flower, the mother, saving and loading.
 public class GridTests : GameTest {
     static O_Sets Sets => GameObject.Find("O_SetGrid").GetComponent<O_Sets>();
     static O_SetCell Cell(int x, int y) => Sets.Grid[new GridPoint2(x, y)];
@@ -31,7 +31,7 @@ public class GridTests : GameTest {
     }
 
     [Fact]
-    public void Job5_PickedKindIsPlantedOnTheTappedCellForItsPrice() {
+    public void PickedKindIsPlantedOnTheTappedCellForItsPrice() {
         StartRun();
         int gauges = Game.Find("GaugeParentPanel").transform.childCount;
         Run("press PossiblePanel", "press CreateFastButton", "cell 1 1");
@@ -50,7 +50,7 @@ public class GridTests : GameTest {
     }
 
     [Fact]
-    public void Job6_LineFlowerIsAWallThatBugsDetourAroundAndHurt() {
+    public void LineFlowerIsAWallThatBugsDetourAroundAndHurt() {
         StartRun();
         Run("press PossiblePanel", "press CreateLineButton", "cell 2 3", "cell 4 3", "press BottomBackButton");
         var line = Flowers().Single();
@@ -87,7 +87,7 @@ public class GridTests : GameTest {
     }
 
     [Fact]
-    public void Job7_SeedDroppedAboveTheBottomPanelPlantsOneDroppedOnItDoesNot() {
+    public void SeedDroppedAboveTheBottomPanelPlantsOneDroppedOnItDoesNot() {
         StartRunWith(2000);
         Run("drag DragObject3 180 820");
         var flower = Flowers().Single();
@@ -118,7 +118,7 @@ public class GridTests : GameTest {
     }
 
     [Fact]
-    public void Job8_TappedFlowerPanelUpgradesHealsMovesAndSells() {
+    public void TappedFlowerPanelUpgradesHealsMovesAndSells() {
         StartRunWith(2000);
         Run("press PossiblePanel", "press CreateFastButton", "cell 1 1", "press PossiblePanel", "cell 1 1");
         var flower = Flowers().Single();
@@ -154,7 +154,7 @@ public class GridTests : GameTest {
     }
 
     [Fact]
-    public void Job9_MotherPanelHealsTheMotherAndAllFlowersForWater() {
+    public void MotherPanelHealsTheMotherAndAllFlowersForWater() {
         StartRunWith(700, motherHp: 2);
         Run("press PossiblePanel", "press CreateFastButton", "cell 1 1");
         var flower = Flowers().Single();
@@ -175,7 +175,7 @@ public class GridTests : GameTest {
     }
 
     [Fact]
-    public void Job15_ANewStartAfterAWaveClearContinuesTheSavedRun() {
+    public void ANewStartAfterAWaveClearContinuesTheSavedRun() {
         StartRunWith(1000, motherHp: 2);
         Run("press PossiblePanel", "press CreateFastButton", "cell 3 3", "press FlowerUpgradeButton",
             "press CreateLineButton", "cell 0 8", "cell 2 8", "press BottomBackButton");
@@ -211,7 +211,7 @@ public class GridTests : GameTest {
         Assert.Single(Flowers());
     }
 
-    // What job 15 restores: wave, water, prices, mother hp and every flower.
+    // What continuing a saved run restores: wave, water, prices, mother hp and every flower.
     static string Snapshot() {
         var texts = new[] { "WaveText", "WaterText", "CreateFastWaterText", "CreateLineWaterText" }.Select(Text);
         var flowers = Flowers().Select(f => f.kind + " " + f.grid + " lv" + f.lv + " hp" + f.hp + " ends " + string.Join(" ", f.whiteFlowerEndGrid)).OrderBy(s => s);

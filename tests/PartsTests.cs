@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using ZennoVia;
 
-// Jobs 23 (line drawing touch panel), 24 (cannon choice), 25 (game state machine).
+// The line drawing touch panel, the cannon choice and the game state machine.
 public class PartsTests : GameTest {
     static EnumList.STATE_TYPE StateType() => M_GameManager.Instance.GetComponent<StateManager>().CurrentStateType;
 

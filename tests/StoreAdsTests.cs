@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 using ZennoVia;
 
-// Jobs 13 (one more), 17 (no-ads purchase, restore), 18 (achievements, leaderboard), 19 (interstitial).
+// One more, the no-ads purchase and restore, achievements and leaderboard, the interstitial.
 public class StoreAdsTests : GameTest {
     void GiveUp() => Run("press Pause", "wait 0.5", "press GiveUpButton", "wait 2");
 

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 using ZennoVia;
 
-// Job 3: the first-run tutorial, its Skip and How-to.
+// The first-run tutorial, its Skip and How-to.
 public class TutorialTests : GameTest {
     // The flowers on the field: kind, level and the cells each holds.
     static string Field() => string.Join("; ", Flowers()

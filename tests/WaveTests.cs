@@ -8,7 +8,7 @@ using Xunit;
 using EVENT_TYPE = ZennoVia.EnumList.EVENT_TYPE;
 using KIND = ZennoVia.EnumList.CANNON_KIND;
 
-// Jobs 4, 10, 11, 12 and 14 (a wave in the stage), and the wave, kill and price rules they rest on.
+// A wave in the stage (combat, pause and fast, game over, restart), and the wave, kill and price rules it rests on.
 public class WaveTests : GameTest {
     bool started;
 
@@ -37,7 +37,7 @@ public class WaveTests : GameTest {
     }
 
     [Fact]
-    public void Job4_AWaveOfBugsFromTheEdgesIsClearedForWaterAndSaved() {
+    public void AWaveOfBugsFromTheEdgesIsClearedForWaterAndSaved() {
         StartRun();
         Run("press PossiblePanel", "press CreateFastButton", "cell 3 5", "press CreateBackButton", "cell 3 3",
             "press CreateSplashButton", "cell 2 4", "press BottomBackButton", "press PlayButton");
@@ -57,7 +57,7 @@ public class WaveTests : GameTest {
     }
 
     [Fact]
-    public void Job10_FlowersOfEachKindFightAWave() {
+    public void FlowersOfEachKindFightAWave() {
         Continue(new DBData { wave = 6, flowerList = { Flower(KIND.BACK, 3, 5), Flower(KIND.BACK, 3, 3), Flower(KIND.POISON, 4, 4),
             Flower(KIND.SPLASH, 2, 4), Flower(KIND.AGGRO, 3, 7, hp: 1) } });
         bool knocked = false, bombed = false, poisoned = false, lured = false;
@@ -81,7 +81,7 @@ public class WaveTests : GameTest {
     }
 
     [Fact]
-    public void Job11_PauseFreezesTheWaveAndFastDoublesTime() {
+    public void PauseFreezesTheWaveAndFastDoublesTime() {
         StartRun();
         Run("press PlayButton", "wait 1", "press Pause", "wait 0.5");
         Transform bug = Game.Find("Enemy").transform;
@@ -174,7 +174,7 @@ public class WaveTests : GameTest {
     }
 
     [Fact]
-    public void Job12_AnUndefendedMotherEndsTheRun() {
+    public void AnUndefendedMotherEndsTheRun() {
         Continue(new DBData { wave = 12, motherHp = 1, flowerList = { Flower(KIND.FAST, 0, 8) } });
         Run("press PlayButton");
         PlayWave();
@@ -192,7 +192,7 @@ public class WaveTests : GameTest {
     }
 
     [Fact]
-    public void Job14_RestartStartsWaveOneAndHomeReturnsToTheTitle() {
+    public void RestartStartsWaveOneAndHomeReturnsToTheTitle() {
         StartRun();
         Run("press PossiblePanel", "press CreateFastButton", "cell 3 5", "press BottomBackButton", "press PlayButton", "wait 0.5",
             "press Pause", "press GiveUpButton", "wait 1");
