@@ -86,8 +86,8 @@ public class CrossMarketingManager : MonoBehaviour {
             img.texture = www.texture;
             crossCanvas.gameObject.SetActive(true);
             crossCanvas.GetComponent<Image>().DOFade(0.6f, 1f).SetEase(Ease.Linear);
-            img.GetComponent<Transform>().localScale = Vector3.zero;
-            img.GetComponent<Transform>().DOScale(new Vector3(1,1,1), 1.5f).SetEase(Ease.InOutBack);
+            img.transform.localScale = Vector3.zero;
+            img.transform.DOScale(new Vector3(1,1,1), 1.5f).SetEase(Ease.InOutBack);
         }
         else
         {
