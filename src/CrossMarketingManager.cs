@@ -118,8 +118,7 @@ public class CrossMarketingManager : MonoBehaviour {
         {
             ObscuredPrefs.SetInt(WILL_SHOW_AFTER_RETENSION_KEY, willShowAfterRetension);
         }
-        int tmpKey = ObscuredPrefs.GetInt(WILL_SHOW_AFTER_RETENSION_KEY) - 1;
-        ObscuredPrefs.SetInt(WILL_SHOW_AFTER_RETENSION_KEY, tmpKey);
+        ObscuredPrefs.SetInt(WILL_SHOW_AFTER_RETENSION_KEY, ObscuredPrefs.GetInt(WILL_SHOW_AFTER_RETENSION_KEY) - 1);
         Debug.Log("CrossCount   " + WILL_SHOW_AFTER_RETENSION_KEY);
     }
 }

@@ -1864,10 +1864,9 @@ public class M_UIManager : MonoBehaviour, IEventListener
             flowerHealButton.interactable = true;
         }
 
-        O_Flower tmpO_Flower = param.GetComponent<O_Flower>();
         flowerSelectPanel.SetActive(true);
         motherSelectPanel.SetActive(false);
-        setsObject.GetComponent<O_Sets>().SelectGridAlphaControl(tmpO_Flower.grid);
+        setsObject.GetComponent<O_Sets>().SelectGridAlphaControl(nowSelectFlower.grid);
     }
 
    private void OnSelectMother()
@@ -1947,8 +1946,7 @@ public class M_UIManager : MonoBehaviour, IEventListener
             // This adds up the missing hp over every tracked flower. Multiplied by
             // FLOWER_HEAL_WATER, it becomes the all-heal cost; for example, two flowers each 1
             // short with a rate of 10 cost 20.
-            int tmpHp = SettingVar.FIRST_FLOWER_HP - tmpO_Flower.hp;
-            nowAllHeal += tmpHp;
+            nowAllHeal += SettingVar.FIRST_FLOWER_HP - tmpO_Flower.hp;
         }
 
         nowAllHeal = nowAllHeal * SettingVar.FLOWER_HEAL_WATER;
